@@ -1,0 +1,47 @@
+namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteInput
+{
+	using System.Runtime.InteropServices;
+	using LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads;
+
+	/// <summary>
+	/// Declared size covers only the fields added here at offset 0 relative to this part of the
+	/// layout.
+	/// </summary>
+	[StructLayout(LayoutKind.Explicit, Size = 12)]
+	public class PadLayoutV1 : PadLayoutBase
+	{
+		#region Properties
+		[FieldOffset(0)]
+		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 2)]
+		public SceTouchLayout[] Touches = new SceTouchLayout[2];
+		#endregion Properties
+
+		#region Methods
+		/// <summary>
+		/// Only PlayStation input carries touches; other pads leave both slots at their defaults.
+		/// </summary>
+		protected static void SetupPadV1Layout(IGamePadLayout gamePadLayout, PadLayoutV1 remotePadLayout)
+		{
+			PlayStationGamePadLayout playStationInput = gamePadLayout as PlayStationGamePadLayout;
+			if (playStationInput != null)
+			{
+				for (int touchIndex = 0; touchIndex < remotePadLayout.Touches.Length; touchIndex++)
+				{
+					// Assumes TouchLayouts holds at least as many entries as Touches, which is
+					// two.
+					PlayStationGamePadTouchLayout touchLayout = playStationInput.TouchLayouts[touchIndex];
+					// Inactive or null touches are skipped, so their slot keeps default values
+					// rather than being cleared.
+					if (touchLayout != null && touchLayout.HasInput)
+					{
+						remotePadLayout.Touches[touchIndex].HasData = touchLayout.HasInput;
+						remotePadLayout.Touches[touchIndex].X = touchLayout.X;
+						remotePadLayout.Touches[touchIndex].Y = touchLayout.Y;
+						remotePadLayout.Touches[touchIndex].ID = touchLayout.ID;
+					}
+				}
+			}
+		}
+		#endregion Methods
+	}
+}

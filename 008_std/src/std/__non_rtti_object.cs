@@ -1,0 +1,26 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Runtime.Versioning;
+using System.Security;
+using System.Security.Permissions;
+
+#pragma warning disable CS0109 // Member does not hide an inherited member; new keyword is not required
+
+namespace std
+{
+	/// <summary>
+	/// 24 bytes, matching the other exception-shaped blocks in this namespace. Only the first 8 are
+	/// named.
+	/// </summary>
+	[NativeCppClass]
+	[StructLayout(LayoutKind.Sequential, Size = 24)]
+	internal struct __non_rtti_object
+	{
+		// Fields
+		private long storage;
+	}
+}

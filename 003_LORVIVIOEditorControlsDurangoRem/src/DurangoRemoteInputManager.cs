@@ -1,9 +1,11 @@
 using System;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Editor.Controls.ConsoleRemoteViewer;
+using LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input;
 using LORVIVIO.Editor.Controls.MediaPlayer;
 using LORVIVIO.Interop.Microsoft.Xbox.XTF;
 using Structures = LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures;
+using GamePadUtils = LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads.Utils;
 
 namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
 {
@@ -16,7 +18,7 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
         /// <summary>
         /// The default input mode for this manager.
         /// </summary>
-        public const RemoteInputMode DefaultInputMode = RemoteInputMode.Controller;
+        public const RemoteInputMode DefaultInputMode = RemoteInputMode.Custom;
 
         /// <summary>
         /// The input client that represents the physical target device.
@@ -40,8 +42,8 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
             : base(DefaultInputMode, log)
         {
             // The added entry offers the console's own SDK input path alongside the base
-            // controller mode, so the user can pick either.
-            RemoteInputModes.Add(RemoteInputMode.DevKitCore, "Native SDK");
+            // remote input modes, so the user can pick any of them.
+            RemoteInputModes.Add(RemoteInputMode.Custom, "Native SDK");
         }
         #endregion Constructors
 
@@ -147,9 +149,9 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
                     // The Y axis is flipped: -32768 maps to 32767 and 32767 maps to -32768, so
                     // pushing up on one side reads as the opposite sign on the console. X axes
                     // pass through unchanged.
-                    report.LeftThumbstickY = (short)Structures.GamePadUtils.RemapRange(gamepadLayout.LeftThumbstickY, -32768, 32767, 32767, -32768);
+                    report.LeftThumbstickY = (short)GamePadUtils.RemapRange(gamepadLayout.LeftThumbstickY, -32768, 32767, 32767, -32768);
                     report.RightThumbstickX = gamepadLayout.RightThumbstickX;
-                    report.RightThumbstickY = (short)Structures.GamePadUtils.RemapRange(gamepadLayout.RightThumbstickY, -32768, 32767, 32767, -32768);
+                    report.RightThumbstickY = (short)GamePadUtils.RemapRange(gamepadLayout.RightThumbstickY, -32768, 32767, 32767, -32768);
                     report.LeftTrigger = gamepadLayout.LeftTrigger;
                     report.RightTrigger = gamepadLayout.RightTrigger;
                     // PadIndex selects the virtual pad, so it must lie in 0 to 3; any other value

@@ -297,7 +297,7 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
         /// <returns>
         /// True if the remote view is currently streaming a video; otherwise, false.
         /// </returns>
-        protected override bool IsStreaming()
+        public override bool IsStreaming()
         {
             if (_player == null)
             {

@@ -1,8 +1,12 @@
 using LORVIVIO.Interop.Microsoft.Xbox.XTF;
 using System;
+using System.Drawing;
 using System.Net;
+using System.Runtime.InteropServices;
+using System.Windows.Media.Imaging;
 using LORVIVIO.Editor.Controls.ConsoleRemoteViewer;
 using LORVIVIO.Platform;
+using DrawingImageFormat = System.Drawing.Imaging.PixelFormat;
 
 namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
 {
@@ -132,6 +136,47 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
             }
             
             return true;
+        }
+
+        /// <summary>
+        /// Takes a screenshot of this Xbox through its tools interface.
+        /// </summary>
+        /// <returns>
+        /// The screenshot, or null when the console gave none.
+        /// </returns>
+        public BitmapSource TakeScreenshot()
+        {
+            if (!_consoleData.CaptureScreenshot(out uint width, out uint height, out byte[] pixels))
+            {
+                return null;
+            }
+
+            GCHandle handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+            try
+            {
+                // The pixels are 32-bit rows of Width*4 bytes. The Bitmap only wraps the pinned
+                // array, so it stays pinned until the conversion has copied it.
+                using (var source = new Bitmap((int)width, (int)height, (int)width * 4, DrawingImageFormat.Format32bppRgb, handle.AddrOfPinnedObject()))
+                {
+                    return RemoteViewerUtils.ConvertBitmapToBitmapSource(source);
+                }
+            }
+            finally
+            {
+                handle.Free();
+            }
+        }
+
+        /// <summary>
+        /// Retrieves the name and id of the title process running on this Xbox through its tools
+        /// interface.
+        /// </summary>
+        /// <returns>
+        /// True when a title process is running; otherwise, false.
+        /// </returns>
+        public bool GetCurrentProcessInfo(out string processName, out uint processId)
+        {
+            return _consoleData.GetRunningProcess(out processName, out processId);
         }
         #endregion
     } // LORVIVIO.Editor.Controls.DurangoRemoteViewer.XboxTargetModel {Class}

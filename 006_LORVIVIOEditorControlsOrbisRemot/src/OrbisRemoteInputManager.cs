@@ -17,7 +17,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
         /// <summary>
         /// Orbis input mode to use by default.
         /// </summary>
-        public const RemoteInputMode DefaultInputMode = RemoteInputMode.Native;
+        public const RemoteInputMode DefaultInputMode = RemoteInputMode.Custom;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OrbisRemoteInputManager"/> class.
@@ -25,9 +25,9 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
         public OrbisRemoteInputManager(ILog log)
             : base(DefaultInputMode, log)
         {
-            // Native stays the default mode; this only makes the native SDK path selectable under
+            // Custom stays the default mode; this only makes the native SDK path selectable under
             // its own display label.
-            this.RemoteInputModes.Add(RemoteInputMode.SyphonNC, "Native SDK");
+            this.RemoteInputModes.Add(RemoteInputMode.Custom, "Native SDK");
         }
 
         /// <summary>

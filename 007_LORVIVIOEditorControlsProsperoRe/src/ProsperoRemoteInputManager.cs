@@ -10,7 +10,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
 {
     /// <summary>
     /// Sends gamepad and touch input to a Prospero target through the controller playback
-    /// interface; Api is the default mode and Native SDK is added as a further choice.
+    /// interface; Custom is the default mode, listed as Native SDK.
     /// </summary>
     public class ProsperoRemoteInputManager : ConsoleRemoteInputManager
     {
@@ -18,7 +18,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
         /// <summary>
         /// The default value for the <see cref="ConsoleRemoteInputManager.ActiveModes"/> property.
         /// </summary>
-        public const RemoteInputMode DefaultInputMode = RemoteInputMode.Api;
+        public const RemoteInputMode DefaultInputMode = RemoteInputMode.Custom;
         #endregion
 
         #region Fields
@@ -40,7 +40,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
         {
             // Registers the extra mode with its display name next to whatever modes the base class
             // already lists.
-            RemoteInputModes.Add(RemoteInputMode.Native, "Native SDK");
+            RemoteInputModes.Add(RemoteInputMode.Custom, "Native SDK");
         }
         #endregion
 

@@ -328,7 +328,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                 queryStrings.Add("connect_to_target", (!RemoteViewOnly).ToString().ToLower());
             }
 
-            string url = RemoteViewerUtils.CreateSceConnectionUrl(LORVIVIO.Platform.Platform.PS5, proseroTarget.Target.HostName, queryStrings);
+            string url = RemoteViewerUtils.CreateSceConnectionUrl(LORVIVIO.Platform.Platform.Prospero, proseroTarget.Target.HostName, queryStrings);
 
             // Only COMException is caught here; any other exception from the context propagates to
             // the caller.

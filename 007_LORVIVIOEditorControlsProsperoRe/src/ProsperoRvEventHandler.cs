@@ -47,14 +47,6 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
             // fixed value rather than the event data.
             SceProsperoRvSessionStatus sessionStatus = (SceProsperoRvSessionStatus)Convert.ToInt32(pEventData);
 
-            // This posts the status to the UI thread every time, and the branch below then
-            // delivers it once more, so SetSessionStatus is called twice per event.
-            DispatcherHelper.BeginInvokeOnUI(() =>
-            {
-                ProsperoRemoteViewModel viewModel = _delegate();
-                viewModel?.SetSessionStatus(sessionStatus);
-            }, DispatcherPriority.Normal);
-
             if (_hasUi == true)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>

@@ -271,7 +271,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
 
             switch (_remoteInputMode)
             {
-                case RemoteInputMode.None:
+                case RemoteInputMode.Custom:
                     OnStart();
                     break;
                 case RemoteInputMode.LORVIVIO_RemoteXInput:
@@ -322,7 +322,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                 pad.Reset();
             }
 
-            if (_remoteInputMode == RemoteInputMode.None)
+            if (_remoteInputMode == RemoteInputMode.Custom)
             {
                 OnStop();
             }
@@ -461,7 +461,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
 
                     // In local mode, ports that no pad was checked on are left null. Remote modes
                     // always send all four slots.
-                    if ((gamePadLayoutDidCheckInput & (1U << i)) == 0 && RemoteInputMode == RemoteInputMode.None)
+                    if ((gamePadLayoutDidCheckInput & (1U << i)) == 0 && RemoteInputMode == RemoteInputMode.Custom)
                     {
                         continue;
                     }
@@ -476,7 +476,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                     gamePadLayoutAvailable++;
                 }
 
-                if (_remoteInputMode == RemoteInputMode.None)
+                if (_remoteInputMode == RemoteInputMode.Custom)
                 {
                     OnUpdateConsole(gamePadLayouts, gamePadLayoutAvailable);
                 }
@@ -630,7 +630,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                 return;
             }
 
-            if (_remoteInputMode == RemoteInputMode.None)
+            if (_remoteInputMode == RemoteInputMode.Custom)
             {
                 _networkAdapter.CurrentIpAddress = localIpAddress;
             }
@@ -659,7 +659,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                 return;
             }
 
-            if (_remoteInputMode == RemoteInputMode.None)
+            if (_remoteInputMode == RemoteInputMode.Custom)
             {
                 _consolePort = port;
             }

@@ -18,17 +18,17 @@ namespace LORVIVIO.Editor.Controls.GamePads
             }
 
             // D-pad Up
-            sceButtons |= ((xinputButtons & 0x1) != 0) ? (uint)Buttons.UP : 0;
+            sceButtons |= ((xinputButtons & 0x1) != 0) ? (uint)Buttons.DPad_Up : 0;
             // D-pad Left
-            sceButtons |= ((xinputButtons & 0x4) != 0) ? (uint)Buttons.LEFT : 0;
+            sceButtons |= ((xinputButtons & 0x4) != 0) ? (uint)Buttons.DPad_Left : 0;
             // D-pad Down
-            sceButtons |= ((xinputButtons & 0x2) != 0) ? (uint)Buttons.DOWN : 0;
+            sceButtons |= ((xinputButtons & 0x2) != 0) ? (uint)Buttons.DPad_Down : 0;
             // D-pad Right
-            sceButtons |= ((xinputButtons & 0x8) != 0) ? (uint)Buttons.RIGHT : 0;
+            sceButtons |= ((xinputButtons & 0x8) != 0) ? (uint)Buttons.DPad_Right : 0;
             // Start Button
-            sceButtons |= ((xinputButtons & 0x10) != 0) ? (uint)Buttons.OPTIONS : 0;
+            sceButtons |= ((xinputButtons & 0x10) != 0) ? (uint)Buttons.Options : 0;
             // Back Button
-            sceButtons |= ((xinputButtons & 0x20) != 0) ? (uint)Buttons.TOUCH_PAD : 0;
+            sceButtons |= ((xinputButtons & 0x20) != 0) ? (uint)Buttons.TouchPad : 0;
             // Left Bumper
             sceButtons |= ((xinputButtons & 0x100) != 0) ? (uint)Buttons.L1 : 0;
             // Right Bumper
@@ -38,13 +38,13 @@ namespace LORVIVIO.Editor.Controls.GamePads
             // Right Thumbstick Pressed
             sceButtons |= ((xinputButtons & 0x80) != 0) ? (uint)Buttons.R3 : 0;
             // A
-            sceButtons |= ((xinputButtons & 4096) != 0) ? (uint)Buttons.CROSS : 0;
+            sceButtons |= ((xinputButtons & 4096) != 0) ? (uint)Buttons.Cross : 0;
             // B
-            sceButtons |= ((xinputButtons & 0x2000) != 0) ? (uint)Buttons.CIRCLE : 0;
+            sceButtons |= ((xinputButtons & 0x2000) != 0) ? (uint)Buttons.Circle : 0;
             // X
-            sceButtons |= ((xinputButtons & 16384) != 0) ? (uint)Buttons.SQUARE : 0;
+            sceButtons |= ((xinputButtons & 16384) != 0) ? (uint)Buttons.Square : 0;
             // Y
-            sceButtons |= ((xinputButtons & 32768) != 0) ? (uint)Buttons.TRIANGLE : 0;
+            sceButtons |= ((xinputButtons & 32768) != 0) ? (uint)Buttons.Triangle : 0;
 
             return sceButtons;
         }
@@ -61,17 +61,17 @@ namespace LORVIVIO.Editor.Controls.GamePads
             }
 
             // Up
-            xinputButtons |= ((sceButtons & (uint)Buttons.UP) != 0) ? 1U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.DPad_Up) != 0) ? 1U : 0;
             // Left
-            xinputButtons |= ((sceButtons & (uint)Buttons.LEFT) != 0) ? 4U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.DPad_Left) != 0) ? 4U : 0;
             // Down
-            xinputButtons |= ((sceButtons & (uint)Buttons.DOWN) != 0) ? 2U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.DPad_Down) != 0) ? 2U : 0;
             // Right
-            xinputButtons |= ((sceButtons & (uint)Buttons.RIGHT) != 0) ? 8U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.DPad_Right) != 0) ? 8U : 0;
             // Options - Start Button
-            xinputButtons |= ((sceButtons & (uint)Buttons.OPTIONS) != 0) ? 0x10U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.Options) != 0) ? 0x10U : 0;
             // Touch Pad - Back Button
-            xinputButtons |= ((sceButtons & (uint)Buttons.TOUCH_PAD) != 0) ? 0x20U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.TouchPad) != 0) ? 0x20U : 0;
             // L1 - Left Bumper
             xinputButtons |= ((sceButtons & (uint)Buttons.L1) != 0) ? 0x100U : 0;
             // R1 - Right Bumper
@@ -81,13 +81,13 @@ namespace LORVIVIO.Editor.Controls.GamePads
             // R3 - Right Thumbstick Pressed
             xinputButtons |= ((sceButtons & (uint)Buttons.R3) != 0) ? 0x80U : 0;
             // Cross
-            xinputButtons |= ((sceButtons & (uint)Buttons.CROSS) != 0) ? 4096U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.Cross) != 0) ? 4096U : 0;
             // Circle
-            xinputButtons |= ((sceButtons & (uint)Buttons.CIRCLE) != 0) ? 8192U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.Circle) != 0) ? 8192U : 0;
             // Square
-            xinputButtons |= ((sceButtons & (uint)Buttons.SQUARE) != 0) ? 16384U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.Square) != 0) ? 16384U : 0;
             // Triangle
-            xinputButtons |= ((sceButtons & (uint)Buttons.TRIANGLE) != 0) ? 32768U : 0;
+            xinputButtons |= ((sceButtons & (uint)Buttons.Triangle) != 0) ? 32768U : 0;
 
             return xinputButtons;
         }

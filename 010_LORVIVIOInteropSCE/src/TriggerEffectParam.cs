@@ -1,5 +1,17 @@
 namespace LORVIVIO.Interop.SCE
 {
+	/// <summary>
+	/// The parameters of one trigger effect; the subclass matches the TriggerEffectMode.
+	/// </summary>
+	public abstract class TriggerEffectParam
+	{
+	}
+
+	public class TriggerEffectOff :
+	TriggerEffectParam
+	{
+	}
+
 	public class TriggerEffectFeedback :
 	TriggerEffectParam
 	{

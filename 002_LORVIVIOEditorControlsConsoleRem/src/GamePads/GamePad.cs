@@ -10,6 +10,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads
 	using LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput;
 	using LORVIVIO.Interop.Microsoft.XInput;
 	using LORVIVIO.Interop.SCE;
+	using Trigger = LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput.Trigger;
 
 	/// <summary>
 	/// Shared base for device pads; IsEnabled changes and Reset clear motors, and subclasses read
@@ -355,27 +356,27 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads
 				return buttons;
 			}
 
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.A) != 0 ? UserButtons.ButtonCross : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.B) != 0 ? UserButtons.ButtonCircle : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.X) != 0 ? UserButtons.ButtonSquare : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.Y) != 0 ? UserButtons.ButtonTriangle : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.A) != 0 ? Buttons.Cross : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.B) != 0 ? Buttons.Circle : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.X) != 0 ? Buttons.Square : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.Y) != 0 ? Buttons.Triangle : 0);
 
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.Start) != 0 ? UserButtons.ButtonOptions : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.Start) != 0 ? Buttons.Options : 0);
 			// Back and Touchpad are paired in both directions, so the two conversions round-trip.
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.Back) != 0 ? UserButtons.ButtonTouchpad : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.Back) != 0 ? Buttons.TouchPad : 0);
 
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.DPadUp) != 0 ? UserButtons.ButtonUp : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.DPadDown) != 0 ? UserButtons.ButtonDown : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.DPadLeft) != 0 ? UserButtons.ButtonLeft : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.DPadRight) != 0 ? UserButtons.ButtonRight : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.DpadUp) != 0 ? Buttons.DPad_Up : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.DpadDown) != 0 ? Buttons.DPad_Down : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.DpadLeft) != 0 ? Buttons.DPad_Left : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.DpadRight) != 0 ? Buttons.DPad_Right : 0);
 
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.LeftShoulder) != 0 ? UserButtons.ButtonL1 : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.RightShoulder) != 0 ? UserButtons.ButtonR1 : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.LeftShoulder) != 0 ? Buttons.L1 : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.RightShoulder) != 0 ? Buttons.R1 : 0);
 
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.LeftThumb) != 0 ? UserButtons.ButtonL3 : 0);
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.RightThumb) != 0 ? UserButtons.ButtonR3 : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.LeftThumb) != 0 ? Buttons.L3 : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.RightThumb) != 0 ? Buttons.R3 : 0);
 
-			buttons |= (uint)((xinputButtons & (uint)SCEButtons.Guide) != 0 ? UserButtons.ButtonHome : 0);
+			buttons |= (uint)((xinputButtons & (uint)XboxButton.Guide) != 0 ? Buttons.PS : 0);
 
 			return buttons;
 		}
@@ -388,26 +389,26 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads
 				return sceButtons;
 			}
 
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonCross) != 0 ? (uint)SCEButtons.A : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonCircle) != 0 ? (uint)SCEButtons.B : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonSquare) != 0 ? (uint)SCEButtons.X : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonTriangle) != 0 ? (uint)SCEButtons.Y : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.Cross) != 0 ? (uint)XboxButton.A : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.Circle) != 0 ? (uint)XboxButton.B : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.Square) != 0 ? (uint)XboxButton.X : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.Triangle) != 0 ? (uint)XboxButton.Y : 0);
 
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonOptions) != 0 ? (uint)SCEButtons.Start : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonTouchpad) != 0 ? (uint)SCEButtons.Back : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.Options) != 0 ? (uint)XboxButton.Start : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.TouchPad) != 0 ? (uint)XboxButton.Back : 0);
 
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonUp) != 0 ? (uint)SCEButtons.DPadUp : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonDown) != 0 ? (uint)SCEButtons.DPadDown : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonLeft) != 0 ? (uint)SCEButtons.DPadLeft : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonRight) != 0 ? (uint)SCEButtons.DPadRight : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.DPad_Up) != 0 ? (uint)XboxButton.DpadUp : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.DPad_Down) != 0 ? (uint)XboxButton.DpadDown : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.DPad_Left) != 0 ? (uint)XboxButton.DpadLeft : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.DPad_Right) != 0 ? (uint)XboxButton.DpadRight : 0);
 
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonL1) != 0 ? (uint)SCEButtons.LeftShoulder : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonR1) != 0 ? (uint)SCEButtons.RightShoulder : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.L1) != 0 ? (uint)XboxButton.LeftShoulder : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.R1) != 0 ? (uint)XboxButton.RightShoulder : 0);
 
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonL3) != 0 ? (uint)SCEButtons.LeftThumb : 0);
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonR3) != 0 ? (uint)SCEButtons.RightThumb : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.L3) != 0 ? (uint)XboxButton.LeftThumb : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.R3) != 0 ? (uint)XboxButton.RightThumb : 0);
 
-			buttons |= (uint)((sceButtons & (uint)UserButtons.ButtonHome) != 0 ? (uint)SCEButtons.Guide : 0);
+			buttons |= (uint)((sceButtons & (uint)Buttons.PS) != 0 ? (uint)XboxButton.Guide : 0);
 
 			return buttons;
 		}

@@ -5,11 +5,10 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteInput
 	/// <summary>
 	/// Extends the V1 layout with the trigger state block.
 	/// </summary>
-	[StructLayout(LayoutKind.Explicit, Size = 2)]
+	[StructLayout(LayoutKind.Sequential, Size = 2)]
 	public class PadLayout : PadLayoutV1
 	{
 		#region Properties
-		[FieldOffset(0)]
 		[MarshalAs(UnmanagedType.Struct)]
 		public TriggerEffectInfoV1 TriggerInfo;
 		#endregion Properties

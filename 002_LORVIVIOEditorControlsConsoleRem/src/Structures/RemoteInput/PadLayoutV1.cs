@@ -4,14 +4,13 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteInput
 	using LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads;
 
 	/// <summary>
-	/// Declared size covers only the fields added here at offset 0 relative to this part of the
-	/// layout.
+	/// Declared size covers only the fields added here, laid out right after the base part.
+	/// Sequential, as Mono would lay explicit offsets of a derived class over the base's fields.
 	/// </summary>
-	[StructLayout(LayoutKind.Explicit, Size = 12)]
+	[StructLayout(LayoutKind.Sequential, Size = 12)]
 	public class PadLayoutV1 : PadLayoutBase
 	{
 		#region Properties
-		[FieldOffset(0)]
 		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 2)]
 		public SceTouchLayout[] Touches = new SceTouchLayout[2];
 		#endregion Properties

@@ -87,13 +87,12 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput
 	///
 	/// The resulting byte 2d arrays from those functions however can be put into this struct and copied to Memory.
 	/// </remarks>
-	[StructLayout(LayoutKind.Explicit, Size = 11)]
+	[StructLayout(LayoutKind.Sequential, Size = 11)]
 	public class PadLayoutV1 : PadLayoutBase
 	{
 		/// <summary>
-		/// This field shares offset 0 with the fields declared in the base class.
+		/// Follows the fields declared in the base class.
 		/// </summary>
-		[FieldOffset(0)]
 		[MarshalAs(UnmanagedType.Struct)]
 		public TriggerEffectV1 TriggerEffects;
 

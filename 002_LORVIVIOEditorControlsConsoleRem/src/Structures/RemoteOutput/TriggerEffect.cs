@@ -17,7 +17,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput
     {
         None = 0,
         Left = 1,
-        Right = 2
+        Right = 2,
+        Both = Left | Right
     }
 
     [StructLayout(LayoutKind.Explicit, Size = 4)]

@@ -6,7 +6,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
     /// <summary>
     /// Conversions between the layout objects and the bytes the console reads and sends.
     /// </summary>
-    public static class RemoteViewerUtils
+    public static partial class RemoteViewerUtils
     {
         /// <summary>
         /// The marshalled bytes of a layout object; its StructLayout decides size and offsets.

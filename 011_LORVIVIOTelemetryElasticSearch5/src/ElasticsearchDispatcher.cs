@@ -60,15 +60,15 @@ namespace LORVIVIO.Telemetry.ElasticSearch5
             IBulkOperation result;
             if (telemetryMessage is EventTelemetry eventTelemetry)
             {
-                result = new BulkIndexOperation<EventTelemetry>(eventTelemetry) { Type = "events" };
+                result = new BulkIndexOperation<EventTelemetry>(eventTelemetry);
             }
             else if (telemetryMessage is ExceptionTelemetry exceptionTelemetry)
             {
-                result = new BulkIndexOperation<ExceptionTelemetry>(exceptionTelemetry) { Type = "exceptions" };
+                result = new BulkIndexOperation<ExceptionTelemetry>(exceptionTelemetry);
             }
             else if (telemetryMessage is DependencyTelemetry dependencyTelemetry)
             {
-                result = new BulkIndexOperation<DependencyTelemetry>(dependencyTelemetry) { Type = "dependencies" };
+                result = new BulkIndexOperation<DependencyTelemetry>(dependencyTelemetry);
             }
             else
             {
@@ -97,7 +97,7 @@ namespace LORVIVIO.Telemetry.ElasticSearch5
             return new BulkRequest
             {
                 Refresh = Refresh.True,
-                Operations = CreateBulkOperations(telemetryMessages)
+                Operations = new BulkOperationsCollection<IBulkOperation>(CreateBulkOperations(telemetryMessages))
             };
         }
 
@@ -113,7 +113,7 @@ namespace LORVIVIO.Telemetry.ElasticSearch5
 
             // Compartment key and service address are only used for routing, so they are left out
             // of the stored documents.
-            settings.InferMappingFor<Telemetry.DataContracts.Context.TelemetryContext>(
+            settings.DefaultMappingFor<Telemetry.DataContracts.Context.TelemetryContext>(
                     m => m
                     .Ignore(x => x.CompartmentKey)
                     .Ignore(x => x.ServiceAddress));
@@ -121,7 +121,7 @@ namespace LORVIVIO.Telemetry.ElasticSearch5
             return settings;
         }
 
-        private void ProcessBulkResponse(IBulkResponse response)
+        private void ProcessBulkResponse(BulkResponse response)
         {
             // A transport-level failure is reported once; per-item errors are only examined when
             // the request itself reached the server.

@@ -159,7 +159,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         protected readonly string PROP_VIDEO_SYNC = "video-sync";
         protected readonly string PROP_VIDEO_SYNC__AUDIO = "audio";
         protected readonly string PROP_KEEP_OPEN = "keep-open";
-        protected readonly string PROP_LOOP = "loop";
+        protected readonly string PROP_LOOP = "loop-file";
         protected readonly string PROP_MEDIA_TITLE = "media-title";
         protected readonly string PROP_PAUSE = "pause";
         protected readonly string PROP_PATH = "path";
@@ -194,8 +194,9 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         /// <returns></returns>
         protected static bool MpvToBool(string val)
         {
-            // Anything other than yes or no, including null, throws ArgumentException.
-            if (val == "yes")
+            // Anything other than yes, inf (how mpv reads back an endless loop-file) or no,
+            // including null, throws ArgumentException.
+            if (val == "yes" || val == "inf")
                 return true;
 
             if (val == "no")
@@ -414,8 +415,9 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         {
             // Searches the entry assembly's folder and all its subfolders. There must be exactly
             // one file matching *mpv*.dll other than Mpv.NET.dll. None, or several, throws, so any
-            // extra library with mpv in its name stops construction.
-            string dir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            // extra library with mpv in its name stops construction. In an AppDomain with no entry
+            // assembly (a test runner's) the program's folder is the domain's base folder.
+            string dir = Assembly.GetEntryAssembly() != null ? Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) : AppDomain.CurrentDomain.BaseDirectory;
 
             var MpvInteropLibs = Directory.EnumerateFiles(dir, "*mpv*.dll", SearchOption.AllDirectories)
                             .Where(file => new FileInfo(file).Name != "Mpv.NET.dll").ToArray();
@@ -612,7 +614,15 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         /// <param name="queue">The task to wait for</param>
         protected async Task<Task> QueueWaiter(TaskType taskType, Task queue)
         {
-            await queue;
+            try
+            {
+                await queue;
+            }
+            catch (Exception)
+            {
+                // A command that failed has already handed its exception to its own caller; the
+                // commands queued after it still run.
+            }
 
             // A fresh completion source is made only after the previous command has finished, so
             // notifications that arrive earlier cannot complete this command. The inner task is
@@ -1116,11 +1126,12 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             }
         }
 
-        protected void CaptureScreenShot(EventHandler<RsMediaPlayerScreenShotArgs> handler)
+        /// <summary>
+        /// The renderer branch of <see cref="CaptureScreenShot"/>, in a method of its own so that its WPF
+        /// types are resolved only when a renderer is in use (Mono, which lacks WPF, runs the mpv path).
+        /// </summary>
+        protected void CaptureRendererScreenShot(EventHandler<RsMediaPlayerScreenShotArgs> handler)
         {
-            // Attempt to use the direct render target for faster processing
-            if (_renderer != null)
-            {
                 if (TryQueryPosition(out TimeSpan position))
                 {
                     // The data is disposed when the handler returns, so a handler must copy any
@@ -1133,6 +1144,14 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
                         handler?.Invoke(this, new RsMediaPlayerScreenShotArgs(data));
                     }
                 }
+        }
+
+        protected void CaptureScreenShot(EventHandler<RsMediaPlayerScreenShotArgs> handler)
+        {
+            // Attempt to use the direct render target for faster processing
+            if (_renderer != null)
+            {
+                CaptureRendererScreenShot(handler);
             }
             // Otherwise we match the backward compatible, but much slower pixel data approach from libmpv
             else
@@ -1516,7 +1535,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             }
             else
             {
-                _dispatcher.BeginInvoke(action);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
             }
         }
 

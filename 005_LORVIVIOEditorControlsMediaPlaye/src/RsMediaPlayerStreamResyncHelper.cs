@@ -163,7 +163,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             if (_dispatcher.CheckAccess())
                 action();
             else
-                _dispatcher.BeginInvoke(action);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
 
         #endregion // Implementation

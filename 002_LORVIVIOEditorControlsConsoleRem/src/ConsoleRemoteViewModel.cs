@@ -248,8 +248,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
         }
 
         /// <summary>
-        /// Stops the stream. The base hides the time scrubber and says whether the subclass may
-        /// go on: the stream can be stopped.
+        /// Stops the stream. The base hides the time scrubber, clears the pause and says whether
+        /// the subclass may go on: the stream can be stopped.
         /// </summary>
         public virtual bool Stop()
         {
@@ -259,6 +259,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
             }
 
             ResetSeeking();
+            HasPaused = false;
             return true;
         }
 

@@ -102,6 +102,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
             catch (Exception ex)
             {
                 _log.ToolException(ex, "Unable to stop recording the live stream to {0}.", RecordingFilepath);
+                // A failed stop ends the processing too, so a new recording can start.
+                IsProcessingVideo = false;
                 return false;
             }
         }
@@ -123,6 +125,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
             catch (Exception ex)
             {
                 _log.ToolException(ex, "Unable to cancel recording the live stream to {0}.", RecordingFilepath);
+                IsProcessingVideo = false;
             }
         }
 

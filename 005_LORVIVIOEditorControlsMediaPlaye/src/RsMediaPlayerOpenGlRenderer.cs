@@ -295,7 +295,9 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
                 RenderFrame();
             }
 
+            // mpv leaves the default framebuffer bound after drawing, so the readback binds ours again.
             // Not flipped, so row 0 of the framebuffer is the top of the image, as the bitmap wants.
+            _gl.glBindFramebuffer(RsOpenGlInterop.GL_FRAMEBUFFER, _glState.Framebuffer);
             _gl.glReadBuffer(RsOpenGlInterop.GL_COLOR_ATTACHMENT0);
             _gl.glReadPixels(0, 0, _glState.Width, _glState.Height, RsOpenGlInterop.GL_BGRA, RsOpenGlInterop.GL_UNSIGNED_BYTE, _dib.Bits);
 

@@ -10,9 +10,9 @@ namespace LORVIVIO.Interop.SCE
 	internal static unsafe class Module1
 	{
 		internal const int SCE_OK = 0;
-		internal const int SCE_PAD_ERROR_INVALID_ARG = unchecked((int)0x80920001);
-		internal const int SCE_PAD_ERROR_INVALID_HANDLE = unchecked((int)0x80920003);
-		internal const int SCE_PAD_ERROR_NOT_INITIALIZED = unchecked((int)0x80920005);
+		internal const int ErrorInvalidArgument = -1;
+		internal const int ErrorInvalidHandle = -2;
+		internal const int ErrorNotInitialised = -3;
 
 		private static readonly object s_lock = new object();
 		private static bool s_initialised;
@@ -58,11 +58,11 @@ namespace LORVIVIO.Interop.SCE
 		{
 			if (!s_initialised)
 			{
-				return SCE_PAD_ERROR_NOT_INITIALIZED;
+				return ErrorNotInitialised;
 			}
 			if (userId <= 0 || type != 0 || index != 0)
 			{
-				return SCE_PAD_ERROR_INVALID_ARG;
+				return ErrorInvalidArgument;
 			}
 			lock (s_lock)
 			{
@@ -76,7 +76,7 @@ namespace LORVIVIO.Interop.SCE
 		{
 			lock (s_lock)
 			{
-				return s_handleUsers.Remove(handle) ? SCE_OK : SCE_PAD_ERROR_INVALID_HANDLE;
+				return s_handleUsers.Remove(handle) ? SCE_OK : ErrorInvalidHandle;
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace LORVIVIO.Interop.SCE
 				if (!s_handleUsers.TryGetValue(handle, out userId))
 				{
 					device = null;
-					return SCE_PAD_ERROR_INVALID_HANDLE;
+					return ErrorInvalidHandle;
 				}
 			}
 			device = ScePadDevice.Find(userId);

@@ -47,7 +47,7 @@ namespace LORVIVIO.Tests.GamePads
 
     /// <summary>
     /// A console stand-in: a UDP listener on 127.0.0.2 (the library binds its own socket to this
-    /// host's first IPv4 address, 127.0.0.1 here, on the console's port).
+    /// host's first IPv4 address on the console's port).
     /// </summary>
     public sealed class ConsoleListener : IDisposable
     {

@@ -17,8 +17,17 @@ namespace LORVIVIO.Tests.MediaPlayer
     /// RsMediaPlayerCore on Debian's libmpv (mpv-2.dll beside the test program, kernel32 through the
     /// stand-in), with the host's Dispatcher on a thread of the test's own. Run under xvfb-run with LC_NUMERIC=C.
     /// </summary>
+    [Collection(nameof(RsMediaPlayerCoreTests))]
     public class RsMediaPlayerCoreTests : IClassFixture<RsMediaPlayerCoreTests.PlayerFixture>
     {
+        /// <summary>
+        /// Run alone: beside parallel tests the resync helper's timer ticks come late and in bursts.
+        /// </summary>
+        [CollectionDefinition(nameof(RsMediaPlayerCoreTests), DisableParallelization = true)]
+        public class Alone
+        {
+        }
+
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
         /// <summary>
@@ -138,6 +147,8 @@ namespace LORVIVIO.Tests.MediaPlayer
             public PlayerFixture()
             {
                 Player = Ui.Invoke(() => NewPlayer(IntPtr.Zero, Ui.Dispatcher));
+                // xvfb has only software GL: allow it, else mpv 0.35's VO probe reaches the drm context, whose failed init closes fd 0 (the host's stdin, then any file or socket reusing it).
+                ((Mpv.NET.API.Mpv)typeof(RsMediaPlayerCore).GetField("_mpv", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Player)).SetPropertyString("gpu-sw", "yes");
             }
 
             public void Dispose()

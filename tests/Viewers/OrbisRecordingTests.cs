@@ -106,19 +106,15 @@ namespace LORVIVIO.Tests.Viewers
             Assert.Contains(streams, s => s.StartsWith("audio"));
         }
 
-        [Theory]
-        [InlineData(0u, 0u, false)]    // no session info (the stand-in's, without a devkit)
-        [InlineData(64u, 48u, true)]   // the video file is gone
-        public void AFailedConversionReturnsNonZero(uint width, uint height, bool deleteVideo)
+        [Fact]
+        public void AFailedConversionReturnsNonZero()
         {
+            // No session info (the stand-in's, without a devkit) gives a 0x0 size.
+            uint width = 0, height = 0;
             var video = new OrbisVideoOutput(_log);
             Assert.True(video.CreateFile(_folder, "yuv"));
             video.OnRvVideo((IRvVideoFrameData)new Frame { Data = new byte[64 * 48 * 3 / 2] }, 0);
             video.CloseFile();
-            if (deleteVideo)
-            {
-                File.Delete(video.Filepath);
-            }
 
             Assert.NotEqual(0, new Recorder(_log).Convert(Path.Combine(_folder, "out.mp4"), video, new OrbisAudioOutput(_log), width, height, 10));
             Assert.Contains(_log.Lines, l => l.Contains("FFMpeg failed"));

@@ -19,7 +19,10 @@ namespace LORVIVIO.Tests.Viewers
 
         public void Dispose()
         {
-            Directory.Delete(_folder, true);
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
         }
 
         private class Buffer : IProsperoRvVideoFrameData, IProsperoRvAudioData

@@ -14,7 +14,7 @@ namespace LORVIVIO.Telemetry.Extensibility
         void Send(ITelemetry item);
 
         /// <summary>
-        /// Sends everything the channel holds and returns once it has been sent.
+        /// Sends what the channel holds now and returns once that send is done.
         /// </summary>
         void Flush();
     }

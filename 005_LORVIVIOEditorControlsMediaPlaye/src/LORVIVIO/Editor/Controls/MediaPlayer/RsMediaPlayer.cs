@@ -1,11 +1,9 @@
 using LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore;
 using System;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Interop;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Core = LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.RsMediaPlayerCore;
@@ -22,7 +20,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer
     {
         #region Fields
         private readonly Image _image;
-        private readonly WindowHost _host;
+        private readonly RsGameViewportHost _host;
         private bool _useEmbeddedWindow;
         private Core _player;
         #endregion // Fields
@@ -50,7 +48,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer
             {
                 if (_player == null)
                 {
-                    _player = UseEmbeddedWindow ? new Core(_host.Handle, Dispatcher) : new Core(_image, Dispatcher);
+                    _player = UseEmbeddedWindow ? new Core(_host.HostHandle, Dispatcher) : new Core(_image, Dispatcher);
                 }
                 return _player;
             }
@@ -92,7 +90,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer
         public RsMediaPlayer()
         {
             _image = new Image { Stretch = Stretch.Uniform };
-            _host = new WindowHost();
+            _host = new RsGameViewportHost();
             Content = _image;
             Dispatcher.ShutdownStarted += (s, e) => _player?.Dispose();
         }
@@ -132,34 +130,5 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer
             ((RsMediaPlayer)target).Player.UnloadAsync();
         }
         #endregion // Command Handlers
-
-        /// <summary>
-        /// The child window mpv draws into when UseEmbeddedWindow is set.
-        /// </summary>
-        private class WindowHost : HwndHost
-        {
-            private const int WS_CHILD = 0x40000000;
-            private const int WS_VISIBLE = 0x10000000;
-            private const int WS_CLIPCHILDREN = 0x02000000;
-
-            [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-            private static extern IntPtr CreateWindowEx(int exStyle, string className, string windowName, int style,
-                int x, int y, int width, int height, IntPtr parent, IntPtr menu, IntPtr instance, IntPtr param);
-
-            [DllImport("user32.dll")]
-            private static extern bool DestroyWindow(IntPtr hwnd);
-
-            protected override HandleRef BuildWindowCore(HandleRef hwndParent)
-            {
-                IntPtr hwnd = CreateWindowEx(0, "static", "", WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN,
-                    0, 0, 1, 1, hwndParent.Handle, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
-                return new HandleRef(this, hwnd);
-            }
-
-            protected override void DestroyWindowCore(HandleRef hwnd)
-            {
-                DestroyWindow(hwnd.Handle);
-            }
-        }
     }
 }

@@ -55,10 +55,18 @@ namespace Mpv.NET.API
                 if (@event.ID == MpvEventID.None)
                     continue;
 
-                Callback?.Invoke(@event);
+                InvokeCallback(@event);
                 if (@event.ID == MpvEventID.Shutdown)
                     _running = false;
             }
+        }
+
+        /// <summary>
+        /// Hands one event to the callback, on the loop thread.
+        /// </summary>
+        protected virtual void InvokeCallback(MpvEvent @event)
+        {
+            Callback?.Invoke(@event);
         }
     }
 }

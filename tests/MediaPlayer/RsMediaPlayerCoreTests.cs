@@ -209,7 +209,7 @@ namespace LORVIVIO.Tests.MediaPlayer
 
                 Run(ui, () => player.ResumeAsync());
                 WaitUntil(() => state()._position > TimeSpan.FromSeconds(0.3), "playback");
-                Assert.Contains(changes.ToArray(), c => c._isPlaying);
+                Assert.Contains(ui.Invoke(() => changes.ToArray()), c => c._isPlaying);
                 Run(ui, () => player.PauseAsync());
                 Assert.False(state()._isPlaying);
 
@@ -258,6 +258,7 @@ namespace LORVIVIO.Tests.MediaPlayer
                 helper.Enabled = false;
 
                 WaitUntil(() => endOfFile > 0 && !state()._isPlaying, "end of file");
+                Run(ui, () => player.SetSpeedAsync(1));
                 Run(ui, () => player.ResumeAsync());
                 WaitUntil(() => state()._isPlaying && !state()._isEof && state()._position < TimeSpan.FromSeconds(2), "restart");
 
@@ -267,7 +268,7 @@ namespace LORVIVIO.Tests.MediaPlayer
 
                 Run(ui, () => player.LoadAsync("/nonexistent/clip.mp4"));
                 WaitUntil(() => mediaError == 1, "media error");
-                Assert.Contains(logs.ToArray(), l => l.Type == RsMediaPlayerLogMessageType.Mpv);
+                Assert.Contains(ui.Invoke(() => logs.ToArray()), l => l.Type == RsMediaPlayerLogMessageType.Mpv);
             });
         }
 

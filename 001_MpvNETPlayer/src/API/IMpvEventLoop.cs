@@ -12,8 +12,6 @@ namespace Mpv.NET.API
     /// </summary>
     public interface IMpvEventLoop : IDisposable
     {
-        bool IsRunning { get; }
-
         MpvEventLoopCallback Callback { get; set; }
 
         void Start();

@@ -13,7 +13,7 @@ namespace Mpv.NET.API
         private IMpvEventLoop _eventLoop;
         private bool _disposed;
 
-        public IMpvFunctions Functions { get; }
+        private readonly IMpvFunctions _functions;
 
         /// <summary>
         /// The mpv_handle of this instance.
@@ -42,14 +42,14 @@ namespace Mpv.NET.API
 
         public Mpv(IMpvFunctions functions)
         {
-            Functions = functions ?? throw new ArgumentNullException(nameof(functions));
+            _functions = functions ?? throw new ArgumentNullException(nameof(functions));
 
-            Handle = Functions.Create();
+            Handle = _functions.Create();
             if (Handle == IntPtr.Zero)
                 throw new MpvAPIException("Failed to create mpv context.");
 
-            Guard(Functions.Initialize(Handle), "initialise mpv");
-            EventLoop = new MpvEventLoop(EventCallback, Functions, Handle);
+            Guard(_functions.Initialize(Handle), "initialise mpv");
+            EventLoop = new MpvEventLoop(EventCallback, _functions, Handle);
         }
 
         #region Commands and properties
@@ -63,7 +63,7 @@ namespace Mpv.NET.API
             try
             {
                 Marshal.Copy(strings, 0, array, strings.Length);
-                Guard(Functions.Command(Handle, array), "command " + string.Join(" ", args));
+                Guard(_functions.Command(Handle, array), "command " + string.Join(" ", args));
             }
             finally
             {
@@ -75,12 +75,12 @@ namespace Mpv.NET.API
 
         public void SetPropertyString(string name, string value)
         {
-            Guard(Functions.SetPropertyString(Handle, MpvMarshal.GetUtf8Bytes(name), MpvMarshal.GetUtf8Bytes(value)), "set property " + name);
+            Guard(_functions.SetPropertyString(Handle, MpvMarshal.GetUtf8Bytes(name), MpvMarshal.GetUtf8Bytes(value)), "set property " + name);
         }
 
         public string GetPropertyString(string name)
         {
-            IntPtr ptr = Functions.GetPropertyString(Handle, MpvMarshal.GetUtf8Bytes(name));
+            IntPtr ptr = _functions.GetPropertyString(Handle, MpvMarshal.GetUtf8Bytes(name));
             if (ptr == IntPtr.Zero)
                 throw new MpvAPIException($"Failed to get property {name}.");
 
@@ -90,31 +90,31 @@ namespace Mpv.NET.API
             }
             finally
             {
-                Functions.Free(ptr);
+                _functions.Free(ptr);
             }
         }
 
         public void SetPropertyLong(string name, long value)
         {
-            Guard(Functions.SetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Int64, BitConverter.GetBytes(value)), "set property " + name);
+            Guard(_functions.SetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Int64, BitConverter.GetBytes(value)), "set property " + name);
         }
 
         public long GetPropertyLong(string name)
         {
             byte[] data = new byte[sizeof(long)];
-            Guard(Functions.GetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Int64, data), "get property " + name);
+            Guard(_functions.GetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Int64, data), "get property " + name);
             return BitConverter.ToInt64(data, 0);
         }
 
         public void SetPropertyDouble(string name, double value)
         {
-            Guard(Functions.SetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Double, BitConverter.GetBytes(value)), "set property " + name);
+            Guard(_functions.SetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Double, BitConverter.GetBytes(value)), "set property " + name);
         }
 
         public double GetPropertyDouble(string name)
         {
             byte[] data = new byte[sizeof(double)];
-            Guard(Functions.GetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Double, data), "get property " + name);
+            Guard(_functions.GetProperty(Handle, MpvMarshal.GetUtf8Bytes(name), MpvFormat.Double, data), "get property " + name);
             return BitConverter.ToDouble(data, 0);
         }
 
@@ -123,12 +123,12 @@ namespace Mpv.NET.API
         /// </summary>
         public void ObserveProperty(string name, MpvFormat format, ulong replyUserData)
         {
-            Guard(Functions.ObserveProperty(Handle, replyUserData, MpvMarshal.GetUtf8Bytes(name), format), "observe property " + name);
+            Guard(_functions.ObserveProperty(Handle, replyUserData, MpvMarshal.GetUtf8Bytes(name), format), "observe property " + name);
         }
 
         public void UnobserveProperty(ulong registeredReplyUserData)
         {
-            int result = Functions.UnobserveProperty(Handle, registeredReplyUserData);
+            int result = _functions.UnobserveProperty(Handle, registeredReplyUserData);
             if (result < 0)
                 Guard((MpvError)result, "unobserve property");
         }
@@ -139,14 +139,14 @@ namespace Mpv.NET.API
         public void RequestLogMessages(MpvLogLevel logLevel)
         {
             string level = logLevel == MpvLogLevel.None ? "no" : logLevel.ToString().ToLowerInvariant();
-            Guard(Functions.RequestLogMessages(Handle, MpvMarshal.GetUtf8Bytes(level)), "request log messages");
+            Guard(_functions.RequestLogMessages(Handle, MpvMarshal.GetUtf8Bytes(level)), "request log messages");
         }
         #endregion // Commands and properties
 
         /// <summary>
         /// Raises the event matching each mpv event; the event loop calls it on its own thread.
         /// </summary>
-        public void EventCallback(MpvEvent @event)
+        private void EventCallback(MpvEvent @event)
         {
             switch (@event.ID)
             {
@@ -175,7 +175,7 @@ namespace Mpv.NET.API
         private void Guard(MpvError error, string what)
         {
             if (error < MpvError.Success)
-                throw new MpvAPIException($"Failed to {what}: {Functions.ErrorString(error)} ({error}).");
+                throw new MpvAPIException($"Failed to {what}: {_functions.ErrorString(error)} ({error}).");
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Mpv.NET.API
                 return;
 
             _eventLoop?.Dispose();
-            Functions.TerminateDestroy(Handle);
+            _functions.TerminateDestroy(Handle);
             Handle = IntPtr.Zero;
             _disposed = true;
         }

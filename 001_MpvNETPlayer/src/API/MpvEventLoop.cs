@@ -13,8 +13,6 @@ namespace Mpv.NET.API
         private Thread _thread;
         private volatile bool _running;
 
-        public bool IsRunning => _running;
-
         public MpvEventLoopCallback Callback { get; set; }
 
         public MpvEventLoop(MpvEventLoopCallback callback, IMpvFunctions functions, IntPtr handle)

@@ -24,7 +24,6 @@ namespace Mpv.NET.API
     public struct MpvEventEndFile
     {
         public MpvEndFileReason Reason;
-        public MpvError Error;
     }
 
     /// <summary>
@@ -41,8 +40,6 @@ namespace Mpv.NET.API
             public IntPtr Data;
         }
 
-        public string Name { get; }
-
         public MpvFormat Format { get; }
 
         public string DataString { get; }
@@ -54,7 +51,6 @@ namespace Mpv.NET.API
         public MpvEventProperty(IntPtr ptr)
         {
             Native native = MpvMarshal.PtrToStructure<Native>(ptr);
-            Name = MpvMarshal.GetManagedUTF8StringFromPtr(native.Name);
             Format = native.Format;
 
             if (native.Data == IntPtr.Zero)
@@ -93,8 +89,6 @@ namespace Mpv.NET.API
 
         public string Prefix { get; }
 
-        public string Level { get; }
-
         public string Text { get; }
 
         public MpvLogLevel LogLevel { get; }
@@ -103,7 +97,6 @@ namespace Mpv.NET.API
         {
             Native native = MpvMarshal.PtrToStructure<Native>(ptr);
             Prefix = MpvMarshal.GetManagedUTF8StringFromPtr(native.Prefix);
-            Level = MpvMarshal.GetManagedUTF8StringFromPtr(native.Level);
             Text = MpvMarshal.GetManagedUTF8StringFromPtr(native.Text);
             LogLevel = native.LogLevel;
         }

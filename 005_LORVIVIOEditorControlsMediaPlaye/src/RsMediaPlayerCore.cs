@@ -311,7 +311,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         /// <param name="enabled">True if the audio track should be enabled</param>
         public void SetAudioTrackEnabled(bool enabled)
         {
-            _mpv.SetPropertyString(PROP_TRACK_AUDIO, BoolToMpv(enabled));
+            _mpv.SetPropertyString(PROP_TRACK_AUDIO, enabled ? "auto" : BoolToMpv(false));
         }
 
         /// <summary>

@@ -210,6 +210,9 @@ namespace LORVIVIO.Tests.MediaPlayer
                 Run(ui, () => player.ResumeAsync());
                 WaitUntil(() => state()._position > TimeSpan.FromSeconds(0.3), "playback");
                 Assert.Contains(ui.Invoke(() => changes.ToArray()), c => c._isPlaying);
+                ui.Invoke(() => { player.SetAudioTrackEnabled(false); player.SetAudioTrackEnabled(true); return 0; });
+                TimeSpan audioBack = state()._position;
+                WaitUntil(() => state()._isPlaying && state()._position > audioBack, "playback with audio on again");
                 Run(ui, () => player.PauseAsync());
                 Assert.False(state()._isPlaying);
 

@@ -87,15 +87,16 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
             }
             catch (Exception ex)
             {
-                // These fields are cleared before the log call, so the message shows a null
-                // address and port 0 for the console side.
+                // The message names the console endpoint before these fields are cleared, and a
+                // socket already bound is closed so its port is free for a later Connect.
+                _log.ToolExceptionCtx("RemoteInput", ex, string.Format(
+                    "Unable to start UDP connection from: {0}:{1} to {2}:{3}",
+                    localIpAddress, port, _consoleIpAddress, _consolePort));
+                _udpClient?.Close();
                 _udpClient = null;
                 _connectedEndPoint = null;
                 _consoleIpAddress = null;
                 _consolePort = 0;
-                _log.ToolExceptionCtx("RemoteInput", ex, string.Format(
-                    "Unable to start UDP connection from: {0}:{1} to {2}:{3}",
-                    localIpAddress, port, _consoleIpAddress, _consolePort));
                 return false;
             }
         }

@@ -307,12 +307,19 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
 
         /// <summary>
         /// Cancels the loop and waits for it before disconnecting, so no send can hit a disposed
-        /// client.
+        /// client. A loop that ended on an exception is logged and stopped like any other.
         /// </summary>
         public virtual void Stop()
         {
             _updateThreadCancellationToken?.Cancel();
-            _updateTask?.Wait();
+            try
+            {
+                _updateTask?.Wait();
+            }
+            catch (AggregateException ex)
+            {
+                _log.ToolExceptionCtx("RemoteInput", ex, "The remote input update loop failed.");
+            }
             _updateTask = null;
             _updateThreadCancellationToken = null;
 
@@ -510,7 +517,11 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                 bool changed = false;
                 lock (gamePad)
                 {
-                    bool wasAvailable = _availableGamePads.Contains(gamePad);
+                    bool wasAvailable;
+                    lock (_availableGamePads)
+                    {
+                        wasAvailable = _availableGamePads.Contains(gamePad);
+                    }
                     isConnected = gamePad.IsConnected;
 
                     if (!isConnected)
@@ -529,7 +540,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                 {
                     DispatcherHelper.BeginInvokeOnUI(() =>
                     {
-                        lock (gamePad)
+                        lock (_availableGamePads)
                         {
                             if (isConnected)
                             {

@@ -78,9 +78,9 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
-            // Only a view that was already created is rebuilt here; a first DataContext set before
-            // loading is left to OnLoaded.
-            if (this._created)
+            // A view that was already created is rebuilt here, and a loaded view is created for a
+            // first DataContext; a first DataContext set before loading is left to OnLoaded.
+            if (this._created || this.IsLoaded)
             {
                 this._created = false;
                 // If the control is not loaded yet, clearing the flag lets OnLoaded create against

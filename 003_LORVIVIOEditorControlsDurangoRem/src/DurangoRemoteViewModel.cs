@@ -192,9 +192,8 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
             catch (Exception ex)
             {
                 Log.ToolException(ex, "Failed to play stream from console: {0}", target.AliasName);
+                return false;
             }
-            // This returns true even when an exception was logged above, because the base play
-            // step did succeed.
             return true;
         }
 

@@ -89,14 +89,16 @@ namespace LORVIVIO.Editor.Controls.GamePads
                     return false;
                 }
 
-                // Binding can throw if the port is in use; the catch below turns that into a false
-                // return and leaves _udpClient null.
+                // Binding can throw if the port is in use, and connecting if the address does not
+                // resolve; the catch below turns that into a false return and leaves _udpClient null.
                 _udpClient = new UdpClient(localEndPoint);
                 _udpClient.Connect(_consoleIpAddress, _consolePort);
             }
             catch (Exception e)
             {
                 _log.ToolException(e, String.Format("Unable to start UDP client to {0}:{1}.", ipAddress, port));
+                _udpClient?.Close();
+                _udpClient = null;
                 return false;
             }
 			

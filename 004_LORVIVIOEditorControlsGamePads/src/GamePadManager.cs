@@ -421,7 +421,9 @@ namespace LORVIVIO.Editor.Controls.GamePads
         /// </summary>
         public virtual void Dispose()
         {
-            // Pads are disconnected before the SCE library shuts down.
+            // A running session is stopped first, so the update loop ends and the remote
+            // connection closes; pads are disconnected before the SCE library shuts down.
+            SetAllowHostGamePad(false);
             foreach (IGamePad gamePad in _gamePads)
             {
                 gamePad.Disconnect();
@@ -546,9 +548,13 @@ namespace LORVIVIO.Editor.Controls.GamePads
 
                 lock (gamePad)
                 {
-                    // Membership and connection are read under the pad's lock; the collection
-                    // itself changes only on the UI thread below.
-                    bool found = _availableGamePads.Contains(gamePad);
+                    // Connection is read under the pad's lock and membership under the list's,
+                    // which the UI thread below also takes to change the collection.
+                    bool found;
+                    lock (_availableGamePads)
+                    {
+                        found = _availableGamePads.Contains(gamePad);
+                    }
                     isGamePadConnected = gamePad.IsConnected;
 
                     if (!isGamePadConnected)
@@ -571,7 +577,7 @@ namespace LORVIVIO.Editor.Controls.GamePads
                 {
                     DispatcherHelper.BeginInvokeOnUI(() =>
                     {
-                        lock (gamePad)
+                        lock (_availableGamePads)
                         {
                             if (isGamePadConnected)
                             {

@@ -2,6 +2,7 @@ using Mpv.NET.API;
 using LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop;
 using System;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -914,7 +915,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             // -10 s seeks to 50 s. Before any load the duration is zero and only TimeSpan.Zero
             // passes.
             Predicate<TimeSpan> validRangePred = t => t >= _state._duration.Negate() && t <= _state._duration;
-            Action<TimeSpan> seekAction = t => _mpv.Command(CMD_SEEK, t.TotalSeconds.ToString(), CMD_SEEK__ABSOLUTE);
+            Action<TimeSpan> seekAction = t => _mpv.Command(CMD_SEEK, t.TotalSeconds.ToString(CultureInfo.InvariantCulture), CMD_SEEK__ABSOLUTE);
             return SeekHelper<TimeSpan>(queue, forcePause, awaitComplete, validRangePred, seekAction, time);
         }
 
@@ -923,8 +924,8 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             Predicate<int> validRangePred = f => f >= 0 && f <= _state._frameCount;
             // A frame becomes an exact percentage seek: frame 120 of 480 is 25 percent. If
             // FileLoaded could not read the frame count it is 0, and only frame 0 passes the range
-            // check.
-            Action<int> seekAction = f => _mpv.Command(CMD_SEEK, (frame * 100d / _state._frameCount).ToString(),
+            // check, which seeks to 0 percent.
+            Action<int> seekAction = f => _mpv.Command(CMD_SEEK, (_state._frameCount == 0 ? 0d : frame * 100d / _state._frameCount).ToString(CultureInfo.InvariantCulture),
                                                                     CMD_SEEK__ABSOLUTE_PERCENT, CMD_SEEK__EXACT);
             return SeekHelper<int>(queue, forcePause, awaitComplete, validRangePred, seekAction, frame);
         }
@@ -1023,7 +1024,6 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             if (_state._speed != speed)
             {
                 _mpv.SetPropertyDouble(PROP_SPEED, speed);
-                await task;
             }
 
             //The speed can keep our process blocked forever, so we set the task complete now.
@@ -1143,6 +1143,11 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
                         SetTaskComplete(TaskType.ScreenShot, false);
                         handler?.Invoke(this, new RsMediaPlayerScreenShotArgs(data));
                     }
+                }
+                else
+                {
+                    // Without a position there is no shot, and the queue goes on.
+                    SetTaskComplete(TaskType.ScreenShot, false);
                 }
         }
 
@@ -1426,7 +1431,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             if (property.Format == MpvFormat.String)
             {
                 _state._loop = MpvToBool(property.DataString);
-                SetTaskComplete(_currentTaskType);
+                SetTaskComplete(TaskType.Loop);
             }
         }
 
@@ -1560,8 +1565,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
 
         protected NodeResult GetPropertyNode(string name)
         {
-            IntPtr ptrNodeResult = MarshalHelpers.StructureToPtr(new RsMpvInterop.mpv_node());
-            MpvError err = RsFunctions.MpvInterop.GetProperty(_mpv.Handle, name, MpvFormat.Node, out ptrNodeResult);
+            MpvError err = RsFunctions.MpvInterop.GetProperty(_mpv.Handle, name, MpvFormat.Node, out IntPtr ptrNodeResult);
             return new NodeResult(RsFunctions, err, ptrNodeResult);
         }
         #endregion // Protected Methods

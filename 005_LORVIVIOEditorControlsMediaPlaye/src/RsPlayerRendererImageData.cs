@@ -53,7 +53,9 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         {
             if (!disposedValue)
             {
-                if (_bitmap != null)
+                // A finalizer run leaves the bitmap to its own finalizer, which may have run
+                // already.
+                if (disposing && _bitmap != null)
                 {
                     // The bits stay locked from construction until here, so Scan0 stays valid for
                     // renderers until disposal.

@@ -66,7 +66,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
         /// </summary>
         public static ortmapix64.ORTMAPI TmApi
         {
-            // The Target Manager is shared across all view models. It is created at most once and
+            // The Target Manager is shared across all view models. It is kept once created, and
             // stays null if the server is not installed or creation fails.
             get { return _tmApi; }
         }
@@ -127,8 +127,13 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
 
             if (instance != null)
             {
+                // A target that is not powered on or fails to initialise is neither selected nor
+                // listed.
                 SelectedTarget = CreateOrbisTarget(instance, log);
-                Targets.Add(SelectedTarget);
+                if (SelectedTarget != null)
+                {
+                    Targets.Add(SelectedTarget);
+                }
             }
             else
             {
@@ -349,9 +354,9 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
                         _remoteViewContext.Resume();
                         if (pauseSeekToEnd)
                         {
-                            // The seek argument 2 is passed with pauseSeekToEnd to jump back
-                            // toward the live end after a resume.
-                            _remoteViewContext.Seek(2, (uint)0);
+                            // Seeking to ulong.MaxValue jumps to the live end after a resume, as
+                            // the forward action does.
+                            _remoteViewContext.Seek(ulong.MaxValue, (uint)0);
                         }
                     }
                 }
@@ -397,9 +402,9 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
                 string errorDescription = string.Empty;
                 _remoteViewContext?.GetErrorDescription(ex.ErrorCode, ref errorDescription);
                 Log.ToolException(ex, errorDescription);
+                return false;
             }
 
-            // True is returned even when the COM pause fails; the failure is only logged.
             return true;
         }
 
@@ -579,11 +584,12 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
                 {
                     _tmApi = new ortmapix64.ORTMAPIClass();
                     // The compatibility check runs right after creation. If it throws a
-                    // COMException, the instance is already stored.
+                    // COMException, the instance is dropped and the next call tries again.
                     _tmApi.CheckCompatibility(21);
                 }
                 catch (COMException ex)
                 {
+                    _tmApi = null;
                     log.ToolException(ex, "Unable to create the Orbis Target Manager.");
                 }
             }

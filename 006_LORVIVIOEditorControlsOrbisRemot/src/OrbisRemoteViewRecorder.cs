@@ -74,12 +74,14 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
             // (we can't assume hw resource available, say a dvr device)
             string tempFolder = GetTempFileFolder();
             // If either temporary file cannot be created, both are deleted so no partial pair is
-            // left behind.
+            // left behind, and the callbacks are unregistered again.
             if (_videoOutput.CreateFile(tempFolder, "yuv") == false ||
                 _audioOutput.CreateFile(tempFolder, "pcm") == false)
             {
                 _videoOutput.DeleteFile();
                 _audioOutput.DeleteFile();
+                rvContext.SetVideoCallback(0, null, 0);
+                rvContext.SetAudioCallback(0, null, 0);
                 return false;
             }
 

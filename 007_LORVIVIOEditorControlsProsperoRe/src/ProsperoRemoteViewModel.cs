@@ -129,8 +129,13 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
             {
                 // With an explicit instance only that target is offered and the target manager is
                 // not queried.
+                // A target that is not powered on or fails to initialise is neither selected nor
+                // listed.
                 SelectedTarget = CreateProsperoTarget(instance, log);
-                Targets.Add(SelectedTarget);
+                if (SelectedTarget != null)
+                {
+                    Targets.Add(SelectedTarget);
+                }
             }
             else
             {
@@ -388,7 +393,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                         if (pauseSeekToEnd)
                         {
                             // Forward to the end.
-                            _remoteViewContext.Seek(2, 0);
+                            _remoteViewContext.Seek(0xffffffffffffffff, 0);
                         }
                     }
                 }
@@ -439,6 +444,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                 string errorString = string.Empty;
                 _remoteViewContext?.GetErrorDescription(ce.ErrorCode, ref errorString);
                 Log.ToolException(ce, errorString);
+                return false;
             }
 
             return true;
@@ -645,6 +651,8 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                 }
                 catch (COMException ce)
                 {
+                    // An incompatible API is dropped, so the next call tries again.
+                    _tmApi = null;
                     log.ToolException(ce, "Unable to create the Prospero Target Manager API.");
                 }
             }

@@ -72,12 +72,14 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
 
             // create the temp files
             var tempFolder = GetTempFileFolder();
-            // If either temp file fails, both are removed so no half-open recording is left; the
-            // callbacks set above stay registered on this path.
+            // If either temp file fails, both are removed so no half-open recording is left, and
+            // the callbacks set above are unregistered again.
             if (!VideoOutput.CreateFile(tempFolder, "h264") || !AudioOutput.CreateFile(tempFolder, "pcm"))
             {
                 VideoOutput.DeleteFile();
                 AudioOutput.DeleteFile();
+                remoteView.SetVideoCallback(0, null, 0);
+                remoteView.SetAudioCallback(0, null, 0);
                 return false;
             }
 

@@ -200,10 +200,11 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
         /// </summary>
         private void SetupData()
         {
+            bool disconnect = false;
             try
             {
                 // To get fresh attributes we must check availability.
-                bool disconnect = this.IsAvailable() || _target.Attributes.Stale;
+                disconnect = this.IsAvailable() || _target.Attributes.Stale;
                 // Connects as observer only when the kit is free or its cached attributes are
                 // stale, and the same flag decides the disconnect at the end, so a connection held
                 // before this call stays open.
@@ -247,13 +248,17 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                 if (disconnect)
                 {
                     // Only undoes the observer connection opened above; a failure before this
-                    // point skips the disconnect and leaves that connection open.
+                    // point disconnects in the catch below.
                     this.Disconnect(false);
                 }
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
                 _log.ToolException(ex, "Prospero Target: Setup failure.");
+                if (disconnect)
+                {
+                    this.Disconnect(false);
+                }
                 return;
             }
         }

@@ -54,8 +54,10 @@ namespace LORVIVIO.Interop.Microsoft.XInput
         {
             if (disposing)
             {
-                // The native block is released only on the explicit dispose path.
+                // The native block is released only on the explicit dispose path, and cleared so
+                // that a second Dispose frees nothing (FreeHGlobal ignores zero).
                 Marshal.FreeHGlobal((IntPtr)m_data);
+                m_data = null;
             }
         }
 

@@ -202,6 +202,29 @@ namespace LORVIVIO.Tests.ConsoleRemote
         }
 
         [Fact]
+        public void HeaderOfAnotherTypeIsDroppedAndTheNextDatagramIsReadAsHeader()
+        {
+            SceGamePad pad = PlugSce(SceUserId.User1, ControllerType.DualShock4, 3, out var device);
+            pad.IsEnabled = true;
+            using (TestConsole console = new TestConsole())
+            {
+                ConsoleRemoteInput link = new ConsoleRemoteInput(Log);
+                link.Connect(TestConsole.CodeAddress, "127.0.0.1", console.Port);
+                byte[] mouseHeader = TestConsole.Header(1, 26);
+                mouseHeader[4] = 2;
+                console.Send(mouseHeader);
+                System.Threading.Tasks.Task update = System.Threading.Tasks.Task.Run(() => TestConsole.UpdateUntilReceived(link, Log, 1));
+                Assert.True(update.Wait(5000), "Update returns");
+                console.Send(TestConsole.Header(1, 14), TestConsole.OutputPad(3, 25700, 0, new byte[6]));
+                TestConsole.UpdateUntilReceived(link, Log, 3);
+                link.UpdateHostGamePads(new List<IGamePad> { pad }, new Guid[4], GamePadOutputModes.EnabledOnly);
+                link.Disconnect();
+            }
+
+            Assert.Equal(100, device.Vibration.largeMotor);
+        }
+
+        [Fact]
         public void RepeatedMouseStateIsNotResentAndHeldKeyIsQueuedOnce()
         {
             using (TestConsole console = new TestConsole())
@@ -242,7 +265,7 @@ namespace LORVIVIO.Tests.ConsoleRemote
                     counts.Add(packed >> 2);
                 }
                 link.Disconnect();
-                Assert.Equal(new uint[] { 0, 1, 2, 2 }, counts);
+                Assert.Equal(new uint[] { 0, 1, 1, 1 }, counts);
             }
         }
     }

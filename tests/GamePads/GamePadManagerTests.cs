@@ -1,6 +1,7 @@
 using System.Linq;
 using LORVIVIO.Editor.Controls.GamePads;
 using LORVIVIO.Editor.Controls.GamePads.GamePadLayout;
+using XInputDevice = LORVIVIO.Interop.Microsoft.XInput.XInputDevice;
 using LORVIVIO.Interop.SCE;
 using Xunit;
 
@@ -47,6 +48,47 @@ namespace LORVIVIO.Tests.GamePads
             finally
             {
                 ScePadDevice.Unplug(2);
+            }
+        }
+
+        // Disposing a running manager ends its session: the blank records for pads 0 to 3.
+        [Fact]
+        public void DisposeEndsARunningSessionWithBlankRecords()
+        {
+            using (ConsoleListener console = new ConsoleListener())
+            {
+                TestGamePadManager manager = new TestGamePadManager(RemoteGamePadMode.LORVIVIO_RemoteXInput, new TestLog());
+                manager.ConsoleIPAddress = ConsoleListener.Address;
+                manager.ConsolePort = console.Port;
+                manager.AllowHostGamePad = true;
+                manager.Dispose();
+                Assert.Equal(new uint[] { 0, 1, 2, 3 }, Enumerable.Range(0, 4).Select(i => console.Receive().IndexAndSerial));
+            }
+        }
+
+        // Xbox layouts hold the triggers as 0 to 1023; the record scales them down to a byte.
+        [Fact]
+        public void XboxTriggersAreScaledDownToAByte()
+        {
+            XInputDevice device = XInputDevice.PlugIn(1);
+            device.RightTrigger = 128;
+            try
+            {
+                XboxGamePad pad = new XboxGamePad(LORVIVIO.Interop.Microsoft.XInput.UserId.User2);
+                XboxGamePadLayout layout = new XboxGamePadLayout();
+                Assert.True(pad.Connect() && pad.Update(layout));
+                using (ConsoleListener console = new ConsoleListener())
+                {
+                    ConsoleRemoteXInput remote = new ConsoleRemoteXInput(new TestLog());
+                    Assert.True(remote.Connect(ConsoleListener.Address, console.Port));
+                    Assert.True(remote.UpdateConsoleGamepad(layout));
+                    Assert.Equal(127, console.Receive().R);
+                    remote.Disconnect();
+                }
+            }
+            finally
+            {
+                XInputDevice.Unplug(1);
             }
         }
 
@@ -104,6 +146,8 @@ namespace LORVIVIO.Tests.GamePads
             using (ConsoleListener console = new ConsoleListener())
             {
                 ConsoleRemoteXInput remote = new ConsoleRemoteXInput(new TestLog());
+                // A console address this socket cannot connect to fails and leaves no client behind.
+                Assert.False(remote.Connect("::1", console.Port));
                 Assert.True(remote.Connect(ConsoleListener.Address, console.Port));
                 foreach (IGamePadLayout layout in new[] { layout0, layout1, layout0, layout0, layout1 })
                 {

@@ -68,6 +68,9 @@ namespace LORVIVIO.Tests.GamePads
                 Assert.True(pad.Update(ps));
                 Assert.Equal((uint)(Buttons.Circle | Buttons.Options), ps.Buttons);
                 Assert.Equal(new byte[] { 255, 0, 127, 128, 0, 255 }, new[] { ps.LX, ps.LY, ps.RX, ps.RY, ps.L2, ps.R2 });
+                // Disposing twice frees the pad's native block once.
+                pad.GamePad.Dispose();
+                pad.GamePad.Dispose();
             }
             finally
             {

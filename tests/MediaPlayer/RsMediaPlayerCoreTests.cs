@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -216,8 +217,12 @@ namespace LORVIVIO.Tests.MediaPlayer
                 Run(ui, () => player.PauseAsync());
                 Assert.False(state()._isPlaying);
 
-                Run(ui, () => player.SeekAsync(TimeSpan.FromSeconds(1), true, true));
-                WaitUntil(() => Math.Abs(state()._position.TotalSeconds - 1) < 0.05, "seek to 1 s");
+                // Under a locale with a decimal comma, as the host's may be.
+                CultureInfo hostCulture = ui.Invoke(() => CultureInfo.CurrentCulture);
+                ui.Invoke(() => CultureInfo.CurrentCulture = new CultureInfo("de-DE"));
+                Run(ui, () => player.SeekAsync(TimeSpan.FromSeconds(1.2), true, true));
+                ui.Invoke(() => CultureInfo.CurrentCulture = hostCulture);
+                WaitUntil(() => Math.Abs(state()._position.TotalSeconds - 1.2) < 0.05, "seek to 1.2 s");
                 Run(ui, () => player.SeekFrameAsync(15, true, true));
                 WaitUntil(() => state()._currentFrame == 15, "seek to frame 15");
                 Run(ui, () => player.StepAsync(true));

@@ -87,9 +87,9 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
         {
             lock (_sync)
             {
-                // Drops a repeat of the last sent position, wheel and buttons. Screen size is not
-                // compared, so a resize alone is not resent.
-                if (_previousMouseLayout != null &&
+                // Drops a repeat of the last sent position, wheel and buttons while no other state
+                // is pending. Screen size is not compared, so a resize alone is not resent.
+                if (_mouseLayout == null && _previousMouseLayout != null &&
                     _previousMouseLayout.X == x &&
                     _previousMouseLayout.Y == y &&
                     _previousMouseLayout.WheelDelta == wheelDelta &&
@@ -353,6 +353,12 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
                         UpdatePad(pad);
                         ResetReceivingData();
                     }
+                }
+                else if (_receivingType != 0)
+                {
+                    // A type this side does not read is dropped, and the next datagram is read as
+                    // a header.
+                    ResetReceivingData();
                 }
             } while (_updReceiveTask == null);
         }

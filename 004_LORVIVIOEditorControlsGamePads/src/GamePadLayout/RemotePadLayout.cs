@@ -57,9 +57,9 @@ namespace LORVIVIO.Editor.Controls.GamePads.GamePadLayout
             {
                 XboxGamePadLayout xboxGamePadLayout = (XboxGamePadLayout)gamePadLayout;
                 remotePad.Buttons = xboxGamePadLayout.Buttons;
-                // The byte cast keeps only the low eight bits of the 0 to 1023 trigger values.
-                remotePad.LeftTrigger = (byte)xboxGamePadLayout.LeftTrigger;
-                remotePad.RightTrigger = (byte)xboxGamePadLayout.RightTrigger;
+                // The 0 to 1023 trigger values are scaled down to a byte; e.g. 1023 maps to 255.
+                remotePad.LeftTrigger = (byte)Utils.RemapRange(xboxGamePadLayout.LeftTrigger, 0, 1023, 0, 255);
+                remotePad.RightTrigger = (byte)Utils.RemapRange(xboxGamePadLayout.RightTrigger, 0, 1023, 0, 255);
                 remotePad.LeftThumbstickX = (short)xboxGamePadLayout.LeftThumbstickX;
                 remotePad.LeftThumbstickY = (short)xboxGamePadLayout.LeftThumbstickY;
                 remotePad.RightThumbstickX = (short)xboxGamePadLayout.RightThumbstickX;

@@ -1206,8 +1206,9 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             {
                 // Only a delegate whose runtime type is exactly T is stored;
                 // Marshal.GetDelegateForFunctionPointer with typeof(T) produces such an instance.
-                // A null argument or a delegate of another type is not stored.
-                if (del != null && del.GetType() == typeof(T) && _setter != null)
+                // A null argument is stored too, clearing the entry; a delegate of another type is
+                // not stored.
+                if ((del == null || del.GetType() == typeof(T)) && _setter != null)
                 {
                     _setter(del as T);
                 }
@@ -1246,10 +1247,10 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// GL_DRAW_FRAMEBUFFER alone; framebuffer 0 returns to the window's default
             /// framebuffer.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glBindFramebuffer(uint target, uint framebuffer);
 
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glBindRenderbuffer(uint target, uint renderbuffer);
 
             /// <summary>
@@ -1259,7 +1260,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// nothing but GL_COLOR_BUFFER_BIT. Different source and destination sizes scale the
             /// image.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glBlitFramebuffer(int srcX0, int srcY0, int srcX1, int srcY1, int dstX0, int dstY0, int dstX1, int dstY1, uint mask, uint filter);
 
             /// <summary>
@@ -1267,46 +1268,46 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// GL_FRAMEBUFFER_INCOMPLETE_* and GL_FRAMEBUFFER_UNSUPPORTED values say why not, and 0
             /// means the call itself failed.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate uint glCheckFramebufferStatus(uint target);
 
             /// <summary>
             /// mask is an OR of GL_COLOR_BUFFER_BIT, GL_DEPTH_BUFFER_BIT and GL_STENCIL_BUFFER_BIT;
             /// color is cleared to the value last set by glClearColor.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glClear(uint mask);
 
             /// <summary>
             /// Values are clamped to 0..1 and take effect at the next glClear.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glClearColor(float red, float green, float blue, float alpha);
 
             /// <summary>
             /// n names are read from the array, so it must hold at least n entries. Name 0 is
             /// ignored, and deleting the bound framebuffer reverts the binding to 0.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glDeleteFramebuffers(uint n, uint[] framebuffers);
 
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glDeleteRenderbuffers(uint n, uint[] renderbuffers);
 
             /// <summary>
             /// renderbuffer 0 detaches whatever is at that attachment.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glFramebufferRenderbuffer(uint target, uint attachment, uint renderbuffertarget, uint renderbuffer);
 
             /// <summary>
             /// Writes n new names into the array, which must hold at least n entries, e.g. new
             /// uint[1] for n = 1. Name 0 is the window's default framebuffer and is never returned.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glGenFramebuffers(uint n, uint[] framebuffers);
 
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glGenRenderbuffers(uint n, uint[] renderbuffers);
 
             /// <summary>
@@ -1314,14 +1315,14 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// with Marshal.PtrToStringAnsi and never free it. IntPtr.Zero is returned on error,
             /// such as when no context is current.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate IntPtr glGetString(uint name);
 
             /// <summary>
             /// mode picks the color buffer that later glReadPixels calls read from; with a
             /// framebuffer object bound it must be GL_NONE or a GL_COLOR_ATTACHMENTi.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glReadBuffer(uint mode);
 
             /// <summary>
@@ -1331,7 +1332,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// a 3-pixel row is 9 bytes, padded to 12. Rows come out bottom row first, since y
             /// counts up from the lower-left corner.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glReadPixels(int x, int y, uint width, uint height, uint format, uint type, IntPtr data);
 
             /// <summary>
@@ -1339,13 +1340,13 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// renderbuffer replaces its storage and leaves the contents undefined, which is how it
             /// is resized.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate void glRenderbufferStorage(uint target, uint internalformat, uint width, uint height);
 
             /// <summary>
             /// Returns IntPtr.Zero on failure; hdc must already have a pixel format set.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate IntPtr wglCreateContext(IntPtr hdc);
 
             /// <summary>
@@ -1356,27 +1357,27 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
             /// share no objects. Returns IntPtr.Zero on failure, with ERROR_INVALID_VERSION_ARB or
             /// ERROR_INVALID_PROFILE_ARB left in the thread's last error.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate IntPtr wglCreateContextAttribsARB(IntPtr hdc, IntPtr hShareContext, int[] attribList);
 
             /// <summary>
             /// Nonzero on success; a context current on another thread cannot be deleted.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate int wglDeleteContext(IntPtr hrc);
 
             /// <summary>
             /// The name is marshalled as a zero-terminated ANSI string, the default for delegate
             /// string parameters. IntPtr.Zero means not found or no current context.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate IntPtr wglGetProcAddress(string name);
 
             /// <summary>
             /// Nonzero on success. Passing IntPtr.Zero as hrc makes the calling thread's context
             /// non-current; a context can be current on only one thread at a time.
             /// </summary>
-            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            [UnmanagedFunctionPointer(CallingConvention.StdCall)]
             public delegate int wglMakeCurrent(IntPtr hdc, IntPtr hrc);
         }
     }

@@ -80,10 +80,11 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteInput
 			uint updateCount = 0;
 			// If we won't be changing anything then set the update count to (highly probably already) what the remote is using
 			// so we won't force an update ( On the remote we use the combination of update count and pad index to tell if there's been
-			// a change from the remote which will cause an update to be forced there too ).
+			// a change from the remote which will cause an update to be forced there too ). That is the count sent last, one
+			// below the stored next count.
 			if ((PadRemoteUpdateCounts[gamePadLayout.PadIndex] != 0) && (gamePadLayout.HasInputChangedThisUpdate == false))
 			{
-				updateCount = PadRemoteUpdateCounts[gamePadLayout.PadIndex];
+				updateCount = PadRemoteUpdateCounts[gamePadLayout.PadIndex] - 1;
 			}
 			else
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -120,10 +121,10 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer
             RsMediaPlayerCommandBar mpcb = target as RsMediaPlayerCommandBar;
             float speed = 0.0f;
             // The command does nothing unless the target is a command bar with a player and the
-            // parameter is a string that float.TryParse accepts under the current culture, so
-            // "1,5" and "1.5" may parse differently by locale; a failed parse leaves the player's
-            // speed unchanged.
-            if (mpcb != null && mpcb.Player != null && args.Parameter is String && float.TryParse(args.Parameter as string, out speed))
+            // parameter is a string that float.TryParse accepts with the invariant culture, so
+            // "1.5" reads the same in every locale; a failed parse leaves the player's speed
+            // unchanged.
+            if (mpcb != null && mpcb.Player != null && args.Parameter is String && float.TryParse(args.Parameter as string, NumberStyles.Float, CultureInfo.InvariantCulture, out speed))
             {
                 mpcb.Player.Speed = speed;
             }

@@ -77,12 +77,14 @@ namespace LORVIVIO.Interop.Microsoft.Xbox.XTF
 
         protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // When disposing is false, nothing native is released or freed.
-            if (disposing)
+            // When disposing is false, nothing native is released or freed; a second Dispose finds
+            // m_impl cleared and frees nothing again.
+            if (disposing && this.m_impl != null)
             {
                 // Release runs before delete, while m_impl still points to a live object.
                 Release();
                 Module1.delete((void*)this.m_impl, 8ul);
+                this.m_impl = null;
             }
         }
 

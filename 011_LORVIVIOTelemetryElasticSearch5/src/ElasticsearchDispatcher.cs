@@ -86,8 +86,7 @@ namespace LORVIVIO.Telemetry.ElasticSearch5
             var operations = new List<IBulkOperation>();
             foreach (var item in telemetryMessages)
             {
-                var operation = CreateBulkOperation(item);
-                operations.Add(operation);
+                operations.Add(CreateBulkOperation(item));
             }
             return operations;
         }
@@ -103,8 +102,7 @@ namespace LORVIVIO.Telemetry.ElasticSearch5
 
         private static IElasticClient CreateElasticClient(Uri serviceAddress)
         {
-            var client = new ElasticClient(CreateElasticSettings(serviceAddress));
-            return client;
+            return new ElasticClient(CreateElasticSettings(serviceAddress));
         }
 
         private static ConnectionSettings CreateElasticSettings(Uri serviceAddress)

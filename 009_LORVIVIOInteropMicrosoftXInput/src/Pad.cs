@@ -10,7 +10,7 @@ namespace LORVIVIO.Interop.Microsoft.XInput
         bool m_connected;
         bool m_hasInputChanged;
 
-        unsafe void go()
+        unsafe void Destroy()
         {
             Marshal.FreeHGlobal((IntPtr)m_data);
         }

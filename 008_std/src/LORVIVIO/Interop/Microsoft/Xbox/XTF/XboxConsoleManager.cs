@@ -65,10 +65,10 @@ namespace LORVIVIO.Interop.Microsoft.Xbox.XTF
             m_impl = null;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Passing false releases nothing here.
-            if (A_0)
+            if (disposing)
             {
                 DisposeUnmanagedResources();
             }

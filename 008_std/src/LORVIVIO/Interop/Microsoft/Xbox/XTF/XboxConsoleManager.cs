@@ -61,7 +61,7 @@ namespace LORVIVIO.Interop.Microsoft.Xbox.XTF
                 return;
             }
             Module1.XboxConsoleManagerImpl_Release(m_impl);
-            Module1.delete((void*)m_impl, 32ul);
+            Module1.delete(m_impl, 32ul);
             m_impl = null;
         }
 

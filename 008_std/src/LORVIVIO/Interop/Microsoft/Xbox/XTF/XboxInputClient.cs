@@ -72,7 +72,7 @@ namespace LORVIVIO.Interop.Microsoft.Xbox.XTF
         private unsafe void Destroy()
         {
             Release();
-            Module1.delete((void*)this.m_impl, 8ul);
+            Module1.delete(this.m_impl, 8ul);
         }
 
         protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -83,7 +83,7 @@ namespace LORVIVIO.Interop.Microsoft.Xbox.XTF
             {
                 // Release runs before delete, while m_impl still points to a live object.
                 Release();
-                Module1.delete((void*)this.m_impl, 8ul);
+                Module1.delete(this.m_impl, 8ul);
                 this.m_impl = null;
             }
         }

@@ -117,7 +117,7 @@ namespace LORVIVIO.Interop.SCE
                 HasButtonsInput() || 
                 HasTriggerInput() || 
                 HasThumbstickInput() ||
-                HasTouchInput() ? true : false;
+                HasTouchInput();
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -144,10 +144,10 @@ namespace LORVIVIO.Interop.SCE
             uint upperBoundary = deadzone + 128u;
 
 
-            return (
+            return !(
                 ((x >= boundary) && (x <= upperBoundary)) &&
                 ((y >= boundary) && (y <= upperBoundary))
-                ) ? false : true;
+                );
         }
 
         /// <summary>

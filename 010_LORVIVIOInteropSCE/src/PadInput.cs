@@ -242,7 +242,7 @@ namespace LORVIVIO.Interop.SCE
             }
 
             Disconnect();
-            Module1.delete((void*)m_data, 280ul);
+            Module1.delete(m_data, 280ul);
             m_data = null;
         }
 

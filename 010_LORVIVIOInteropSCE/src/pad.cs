@@ -71,7 +71,7 @@ namespace LORVIVIO.Interop.SCE
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated, 280ul);
+                    Module1.delete(allocated, 280ul);
                 }
             }
 

@@ -195,20 +195,20 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
             return (ushort)
                 (
                 0 |
-                ((buttons & (ushort)Structures.XboxButton.DpadUp) != 0 ? 0x0100 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.DpadLeft) != 0 ? 0x0400 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.DpadDown) != 0 ? 0x0200 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.DpadRight) != 0 ? 0x0800 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.Start) != 0 ? 0x0004 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.Back) != 0 ? 0x0008 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.LeftShoulder) != 0 ? 0x1000 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.RightShoulder) != 0 ? 0x2000 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.LeftThumb) != 0 ? 0x4000 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.RightThumb) != 0 ? 0x8000 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.A) != 0 ? 0x0010 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.B) != 0 ? 0x0020 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.X) != 0 ? 0x0040 : 0) |
-                ((buttons & (ushort)Structures.XboxButton.Y) != 0 ? 0x0080 : 0)
+                ((buttons & (ushort)Structures.XboxButton.DpadUp) != 0 ? XboxGamepadButtons.DPAD_UP : 0) |
+                ((buttons & (ushort)Structures.XboxButton.DpadLeft) != 0 ? XboxGamepadButtons.DPAD_LEFT : 0) |
+                ((buttons & (ushort)Structures.XboxButton.DpadDown) != 0 ? XboxGamepadButtons.DPAD_DOWN : 0) |
+                ((buttons & (ushort)Structures.XboxButton.DpadRight) != 0 ? XboxGamepadButtons.DPAD_RIGHT : 0) |
+                ((buttons & (ushort)Structures.XboxButton.Start) != 0 ? XboxGamepadButtons.MENU : 0) |
+                ((buttons & (ushort)Structures.XboxButton.Back) != 0 ? XboxGamepadButtons.VIEW : 0) |
+                ((buttons & (ushort)Structures.XboxButton.LeftShoulder) != 0 ? XboxGamepadButtons.LEFT_SHOULDER : 0) |
+                ((buttons & (ushort)Structures.XboxButton.RightShoulder) != 0 ? XboxGamepadButtons.RIGHT_SHOULDER : 0) |
+                ((buttons & (ushort)Structures.XboxButton.LeftThumb) != 0 ? XboxGamepadButtons.LEFT_THUMBSTICK : 0) |
+                ((buttons & (ushort)Structures.XboxButton.RightThumb) != 0 ? XboxGamepadButtons.RIGHT_THUMBSTICK : 0) |
+                ((buttons & (ushort)Structures.XboxButton.A) != 0 ? XboxGamepadButtons.A : 0) |
+                ((buttons & (ushort)Structures.XboxButton.B) != 0 ? XboxGamepadButtons.B : 0) |
+                ((buttons & (ushort)Structures.XboxButton.X) != 0 ? XboxGamepadButtons.X : 0) |
+                ((buttons & (ushort)Structures.XboxButton.Y) != 0 ? XboxGamepadButtons.Y : 0)
                 );
         }
         #endregion Private Functions

@@ -69,15 +69,15 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
             _inputClient.DisconnectAllGamepads();
             for (int i = 0; i < _ids.Length; i++)
             {
-                ulong temp = 0;
+                ulong gamepadId = 0;
                 // A pad that fails to connect keeps id zero in its slot; the loop carries on so
                 // the remaining pads can still be used.
-                if (!_inputClient.ConnectGamepad(ref temp))
+                if (!_inputClient.ConnectGamepad(ref gamepadId))
                 {
                     _log.ToolError("Failed to create a virtual gamepad {0} for console: {1}", i, ip);
                     continue;
                 }
-                _ids[i] = temp;
+                _ids[i] = gamepadId;
             }
         }
 

@@ -60,10 +60,10 @@ namespace LORVIVIO.Editor.Controls.GamePads.GamePadLayout
                 // The 0 to 1023 trigger values are scaled down to a byte; e.g. 1023 maps to 255.
                 remotePad.LeftTrigger = (byte)Utils.RemapRange(xboxGamePadLayout.LeftTrigger, 0, 1023, 0, 255);
                 remotePad.RightTrigger = (byte)Utils.RemapRange(xboxGamePadLayout.RightTrigger, 0, 1023, 0, 255);
-                remotePad.LeftThumbstickX = (short)xboxGamePadLayout.LeftThumbstickX;
-                remotePad.LeftThumbstickY = (short)xboxGamePadLayout.LeftThumbstickY;
-                remotePad.RightThumbstickX = (short)xboxGamePadLayout.RightThumbstickX;
-                remotePad.RightThumbstickY = (short)xboxGamePadLayout.RightThumbstickY;
+                remotePad.LeftThumbstickX = xboxGamePadLayout.LeftThumbstickX;
+                remotePad.LeftThumbstickY = xboxGamePadLayout.LeftThumbstickY;
+                remotePad.RightThumbstickX = xboxGamePadLayout.RightThumbstickX;
+                remotePad.RightThumbstickY = xboxGamePadLayout.RightThumbstickY;
             }
             else if (gamePadLayout is PlayStationGamePadLayout)
             {

@@ -85,8 +85,7 @@ namespace LORVIVIO.Editor.Controls.GamePads.GamePadLayout
         {
             // Sticks start centred so a blank layout sent for a released port reads as no
             // deflection.
-            int center = 128;
-            LX = LY = RX = RY = (byte)center;
+            LX = LY = RX = RY = 128;
         }
         #endregion // Constructors
 

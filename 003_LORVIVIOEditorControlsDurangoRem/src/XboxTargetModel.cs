@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 using LORVIVIO.Editor.Controls.ConsoleRemoteViewer;
 using LORVIVIO.Platform;
-using DrawingImageFormat = System.Drawing.Imaging.PixelFormat;
+using DrawingPixelFormat = System.Drawing.Imaging.PixelFormat;
 
 namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
 {
@@ -156,7 +156,7 @@ namespace LORVIVIO.Editor.Controls.DurangoRemoteViewer
             {
                 // The pixels are 32-bit rows of Width*4 bytes. The Bitmap only wraps the pinned
                 // array, so it stays pinned until the conversion has copied it.
-                using (var source = new Bitmap((int)width, (int)height, (int)width * 4, DrawingImageFormat.Format32bppRgb, handle.AddrOfPinnedObject()))
+                using (var source = new Bitmap((int)width, (int)height, (int)width * 4, DrawingPixelFormat.Format32bppRgb, handle.AddrOfPinnedObject()))
                 {
                     return RemoteViewerUtils.ConvertBitmapToBitmapSource(source);
                 }

@@ -205,7 +205,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
                 _remoteViewApi.CreateContext(eventHandler, 0, ref _remoteViewContext);
                 if (hwnd != IntPtr.Zero)
                 {
-                    _remoteViewContext.AddRenderWindowTarget((ulong)((IntPtr)hwnd).ToInt64(), (uint)0);
+                    _remoteViewContext.AddRenderWindowTarget((ulong)hwnd.ToInt64(), 0);
                 }
                 // Created is set only after the context and render target both succeed; on failure
                 // it keeps its earlier value.
@@ -356,7 +356,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
                         {
                             // Seeking to ulong.MaxValue jumps to the live end after a resume, as
                             // the forward action does.
-                            _remoteViewContext.Seek(ulong.MaxValue, (uint)0);
+                            _remoteViewContext.Seek(ulong.MaxValue, 0);
                         }
                     }
                 }
@@ -485,7 +485,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
             {
                 // Seeking to ulong.MaxValue moves to the end of the buffered stream before
                 // playback resumes.
-                _remoteViewContext.Seek(ulong.MaxValue, (uint)0);
+                _remoteViewContext.Seek(ulong.MaxValue, 0);
                 this.Play(SelectedTarget);
                 HasPaused = false;
             }
@@ -560,7 +560,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
         {
             try
             {
-                _remoteViewContext.Seek(this.Seek, (uint)0);
+                _remoteViewContext.Seek(this.Seek, 0);
             }
             catch (COMException ex)
             {

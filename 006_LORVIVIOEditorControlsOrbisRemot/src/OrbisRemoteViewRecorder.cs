@@ -112,7 +112,7 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
             _remoteViewModel.RemoteViewContext.GetSessionInfo(ref sessionInfo);
 
             // Process raw data into an mp4 video.
-            int result = ConvertRawVideoAndAudioStreamToMp4(VideoOutput, AudioOutput, sessionInfo.horizontalResolution, sessionInfo.verticalResolution, (double)sessionInfo.fps);
+            int result = ConvertRawVideoAndAudioStreamToMp4(VideoOutput, AudioOutput, sessionInfo.horizontalResolution, sessionInfo.verticalResolution, sessionInfo.fps);
 
             // Clean up temporary files.
             PostProcessRecording();

@@ -163,13 +163,13 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
             }
 
             // Only the first process in the snapshot is reported.
-            IProcessInfo temp = result[0] as IProcessInfo;
-            processName = temp.Name;
-            processId = temp.Id;
+            IProcessInfo process = result[0] as IProcessInfo;
+            processName = process.Name;
+            processId = process.Id;
 
             // The method returns true only when that process is suspended; the name and id are
             // filled in regardless.
-            return (StopCode)temp.StopReason.Code == StopCode.STOP_CODE_SUSPEND;
+            return (StopCode)process.StopReason.Code == StopCode.STOP_CODE_SUSPEND;
         }
 
         public bool IsConnected()
@@ -246,27 +246,27 @@ namespace LORVIVIO.Editor.Controls.OrbisRemoteViewer
             // Update Target Manager IP Address
             if (dict.TryGetValue("IpAddress", out addressString))
             {
-                IPAddress address2;
-                if (IPAddress.TryParse(addressString, out address2))
+                IPAddress devAddress;
+                if (IPAddress.TryParse(addressString, out devAddress))
                 {
-                    this.DevIpAddress = address2;
+                    this.DevIpAddress = devAddress;
                 }
             }
             // Otherwise fall back to the host name.
             else
             {
-                IPAddress tmpIpAddress;
-                if (IPAddress.TryParse(_target.HostName, out tmpIpAddress))
+                IPAddress hostAddress;
+                if (IPAddress.TryParse(_target.HostName, out hostAddress))
                 {
-                    this.DevIpAddress = tmpIpAddress;
+                    this.DevIpAddress = hostAddress;
                 }
             }
 
             // Determine based on CodeName if aweson platform change.
-            var x = (ITarget10)_target;
+            var target10 = (ITarget10)_target;
             // A tool type string containing this code name switches the platform; every other
             // target stays Orbis.
-            if (x?.GetToolTypeString()?.ToLower().Contains(InternalNeoConsoleCodeName) == true)
+            if (target10?.GetToolTypeString()?.ToLower().Contains(InternalNeoConsoleCodeName) == true)
             {
                 this.Platform = LORVIVIO.Platform.Platform.PS4DevkitNeo;
             }

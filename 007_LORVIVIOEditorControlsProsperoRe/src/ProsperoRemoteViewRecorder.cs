@@ -108,7 +108,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
             _remoteViewModel.RemoteViewContext.GetSessionInfo(out info);
 
             // convert the files 
-            int result = ConvertH264VideoAndAudioStreamToMp4(VideoOutput, AudioOutput, info.horizontalResolution, info.verticalResolution, (double)info.fps);
+            int result = ConvertH264VideoAndAudioStreamToMp4(VideoOutput, AudioOutput, info.horizontalResolution, info.verticalResolution, info.fps);
 
             // Temp files are deleted and callbacks removed whether or not the conversion
             // succeeded.

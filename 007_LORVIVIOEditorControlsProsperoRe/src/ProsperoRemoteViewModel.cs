@@ -281,8 +281,8 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                 return false;
             }
 
-            var proseroTarget = target as ProsperoTargetModel;
-            if (proseroTarget == null)
+            var prosperoTarget = target as ProsperoTargetModel;
+            if (prosperoTarget == null)
             {
                 return false;
             }
@@ -290,23 +290,23 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
             try
             {
                 // Check if the target is currently connected.  Connect as necessary.
-                if (!proseroTarget.IsConnected())
+                if (!prosperoTarget.IsConnected())
                 {
-                    if (proseroTarget.IsAvailable())
+                    if (prosperoTarget.IsAvailable())
                     {
                         if (RemoteViewOnly)
                         {
-                            proseroTarget.ConnectAsObserver(false);
+                            prosperoTarget.ConnectAsObserver(false);
                         }
                         else
                         {
-                            proseroTarget.Connect(false);
+                            prosperoTarget.Connect(false);
                         }
                     }
 
                     // If we still aren't connected we need to check if remote view is allowed.
                     // If it's not allowed and we are not connected, we should totally ignore this play request.
-                    if (!proseroTarget.IsRemoteViewAllowed())
+                    if (!prosperoTarget.IsRemoteViewAllowed())
                     {
                         Log.ToolErrorCtx("ProsperoRemoteViewer", "Attempted to start streaming on a target that is not connected and not set to remote view only.");
                         return false;
@@ -333,7 +333,7 @@ namespace LORVIVIO.Editor.Controls.ProsperoRemoteViewer
                 queryStrings.Add("connect_to_target", (!RemoteViewOnly).ToString().ToLower());
             }
 
-            string url = RemoteViewerUtils.CreateSceConnectionUrl(LORVIVIO.Platform.Platform.Prospero, proseroTarget.Target.HostName, queryStrings);
+            string url = RemoteViewerUtils.CreateSceConnectionUrl(LORVIVIO.Platform.Platform.Prospero, prosperoTarget.Target.HostName, queryStrings);
 
             // Only COMException is caught here; any other exception from the context propagates to
             // the caller.

@@ -1477,7 +1477,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
                 }
                 catch (Exception)
                 {
-                    _state._duration = TimeSpan.FromSeconds(0);
+                    _state._duration = TimeSpan.Zero;
                     _state._frameCount = 0;
                 }
 

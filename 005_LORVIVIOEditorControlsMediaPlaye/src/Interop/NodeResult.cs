@@ -164,7 +164,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
         /// </summary>
         /// <param name="functions"></param>
         /// <param name="node"></param>
-        public NodeResult(RsInteropHelper functions, RsMpvInterop.mpv_node node) : this(functions, 0)
+        public NodeResult(RsInteropHelper functions, RsMpvInterop.mpv_node node) : this(functions, MpvError.Success)
         {
             // No pointer is owned here, so Dispose frees nothing and the node's memory stays with
             // whoever supplied it.

@@ -975,8 +975,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             // An unchanged loop value gives no notification, so the task completes directly.
             if (_state._loop != loop)
             {
-                string propVal = BoolToMpv(loop);
-                _mpv.SetPropertyString(PROP_LOOP, propVal);
+                _mpv.SetPropertyString(PROP_LOOP, BoolToMpv(loop));
             }
             else
             {
@@ -1260,9 +1259,8 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
                     return;
 
                 MpvEventProperty property = e.EventProperty;
-                ulong userData = e.ReplyUserData;
 
-                switch (userData)
+                switch (e.ReplyUserData)
                 {
                     case (ulong)TaskType.Pause:
                         OnMpvPropertyPauseChange(property.DataString);

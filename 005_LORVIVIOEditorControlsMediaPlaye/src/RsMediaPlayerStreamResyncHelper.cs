@@ -103,7 +103,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
                 // Remaining time is duration minus position. With a 10 s duration and an 8 s
                 // position, 2 s remain.
                 var remainingTime = playerState._duration - playerState._position;
-                if((playerState._duration - playerState._position) > _resyncBoundary)
+                if(remainingTime > _resyncBoundary)
                 {
                     _player.SetSpeedAsync(SpeedCatchupMultiplier);
                     // The boundary stays at the target for the first three catch-ups (counts 0 to

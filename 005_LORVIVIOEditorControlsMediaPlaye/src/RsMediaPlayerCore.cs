@@ -1548,10 +1548,10 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
             List<NodeRequest> cmdArgs = args.Select(x => new NodeRequest(x)).ToList();
             using (NodeRequest nodeRequest = new NodeRequest(cmdArgs))
             {
-                IntPtr pnr = nodeRequest.GetNativePtr();
+                IntPtr ptrNodeRequest = nodeRequest.GetNativePtr();
                 IntPtr ptrNodeResult = MarshalHelpers.StructureToPtr(new RsMpvInterop.mpv_node());
 
-                MpvError err = RsFunctions.MpvInterop.CommandNode(_mpv.Handle, pnr, ptrNodeResult);
+                MpvError err = RsFunctions.MpvInterop.CommandNode(_mpv.Handle, ptrNodeRequest, ptrNodeResult);
                 result = new NodeResult(RsFunctions, err, ptrNodeResult);
             }
             // The argument nodes are disposed only after the list node that refers to them. The

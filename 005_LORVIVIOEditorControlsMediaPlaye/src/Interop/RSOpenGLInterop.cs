@@ -853,7 +853,7 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore.Interop
         private bool disposedValue = false;
 
         /// <summary>
-        /// GL-DELEGATE: Class constructor.
+        /// Class constructor.
         /// </summary>
         public RsOpenGlInterop()
         {

@@ -1131,23 +1131,23 @@ namespace LORVIVIO.Editor.Controls.MediaPlayer.RsMediaPlayerCore
         /// </summary>
         protected void CaptureRendererScreenShot(EventHandler<RsMediaPlayerScreenShotArgs> handler)
         {
-                if (TryQueryPosition(out TimeSpan position))
+            if (TryQueryPosition(out TimeSpan position))
+            {
+                // The data is disposed when the handler returns, so a handler must copy any
+                // pixels it keeps.
+                using (var data = new RsPlayerRendererImageData(_renderer.LastRenderedSource, position))
                 {
-                    // The data is disposed when the handler returns, so a handler must copy any
-                    // pixels it keeps.
-                    using (var data = new RsPlayerRendererImageData(_renderer.LastRenderedSource, position))
-                    {
-                        // The task completes before the handler runs. updateState false skips a
-                        // StateChanged for a screenshot.
-                        SetTaskComplete(TaskType.ScreenShot, false);
-                        handler?.Invoke(this, new RsMediaPlayerScreenShotArgs(data));
-                    }
-                }
-                else
-                {
-                    // Without a position there is no shot, and the queue goes on.
+                    // The task completes before the handler runs. updateState false skips a
+                    // StateChanged for a screenshot.
                     SetTaskComplete(TaskType.ScreenShot, false);
+                    handler?.Invoke(this, new RsMediaPlayerScreenShotArgs(data));
                 }
+            }
+            else
+            {
+                // Without a position there is no shot, and the queue goes on.
+                SetTaskComplete(TaskType.ScreenShot, false);
+            }
         }
 
         protected void CaptureScreenShot(EventHandler<RsMediaPlayerScreenShotArgs> handler)

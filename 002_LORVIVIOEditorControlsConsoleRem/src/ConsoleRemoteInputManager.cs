@@ -224,13 +224,13 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
                 { GamePadOutputModes.EnabledOnly, "Enabled GamePads" },
                 { GamePadOutputModes.OutputToLastUsed, "Last Used GamePads" }
             };
-            _gamePadOutputMode = GamePadOutputModes.OutputToLastUsed;
+            _gamePadOutputMode = DefaultGamePadOutputMode;
 
             _lastUsedGamePads = new Guid[MaxConsoleGamePadIndex];
 
             _consolePort = DefaultConsoleRemoteInputPort;
-            _allowGamePadsWithoutFocus = true;
-            _autoDetectGamePadInput = true;
+            _allowGamePadsWithoutFocus = DefaultAllowGamePadsWithoutFocus;
+            _autoDetectGamePadInput = DefaultAutoDetectGamePadInput;
 
             _availableGamePads = new ObservableCollection<IGamePad>();
             // The first scan runs in the constructor, and later scans only run while a session is
@@ -368,8 +368,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
 
             if (_remoteInputMode == RemoteInputMode.LORVIVIO_RemoteInput)
             {
-                // Flag 1 means key down and 2 means key up.
-                uint flags = (uint)(isKeyDown ? 1 : 2);
+                uint flags = (uint)(isKeyDown ? KeyboardEvent.KeyDown : KeyboardEvent.KeyUp);
                 int virtualKey = KeyInterop.VirtualKeyFromKey(key);
                 int specialKey = KeyboardLayout.GetCharFromVirtualKey(virtualKey);
                 (_consoleRemoteInput as ConsoleRemoteInput)?.SendKeyboardEvent(flags, virtualKey, specialKey);

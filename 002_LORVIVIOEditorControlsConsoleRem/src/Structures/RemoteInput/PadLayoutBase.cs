@@ -101,8 +101,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteInput
 				basePadLayout.Buttons = xboxInput.Buttons;
 				// Xbox triggers arrive as 0 to 1023 here and are squeezed into a byte; e.g. 512
 				// maps to about 127.
-				basePadLayout.LeftTrigger = (byte)Utils.RemapRange(xboxInput.LeftTrigger, 0, 1023, 0, 255);
-				basePadLayout.RightTrigger = (byte)Utils.RemapRange(xboxInput.RightTrigger, 0, 1023, 0, 255);
+				basePadLayout.LeftTrigger = (byte)Utils.RemapRange(xboxInput.LeftTrigger, XboxGamePadLayout.TriggerMin, XboxGamePadLayout.TriggerMax, 0, 255);
+				basePadLayout.RightTrigger = (byte)Utils.RemapRange(xboxInput.RightTrigger, XboxGamePadLayout.TriggerMin, XboxGamePadLayout.TriggerMax, 0, 255);
 				basePadLayout.LeftThumbstickX = xboxInput.LeftThumbstickX;
 				basePadLayout.LeftThumbstickY = xboxInput.LeftThumbstickY;
 				basePadLayout.RightThumbstickX = xboxInput.RightThumbstickX;

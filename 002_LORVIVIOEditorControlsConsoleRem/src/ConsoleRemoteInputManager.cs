@@ -510,7 +510,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
         /// </summary>
         private void UpdateAvailableGamePads()
         {
-            foreach (LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads.IGamePad gamePad in this.GamePads)
+            foreach (IGamePad gamePad in this.GamePads)
             {
                 bool isConnected = false;
                 bool changed = false;

@@ -75,8 +75,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures
 				byte l2 = 0;
 				byte r2 = 0;
 				sceGamePad.GamePad.GetAnalogButtons(ref l2, ref r2);
-                LeftTrigger = (ushort)LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads.Utils.RemapRange(l2, 0, 255, TriggerMin, TriggerMax);
-				RightTrigger = (ushort)LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads.Utils.RemapRange(r2, 0, 255, TriggerMin, TriggerMax);
+				LeftTrigger = (ushort)Utils.RemapRange(l2, 0, 255, TriggerMin, TriggerMax);
+				RightTrigger = (ushort)Utils.RemapRange(r2, 0, 255, TriggerMin, TriggerMax);
 			}
 			else if (gamePad is XboxGamePad)
 			{
@@ -95,8 +95,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures
 				xboxGamePad.GamePad.GetAnalogButtons(ref l2, ref r2);
 				// The Xbox pad's triggers are also read as bytes, so both pad types go through the
 				// same 0..255 to 0..1023 scaling.
-				LeftTrigger = (ushort)LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads.Utils.RemapRange(l2, 0, 255, TriggerMin, TriggerMax);
-				RightTrigger = (ushort)LORVIVIO.Editor.Controls.ConsoleRemoteViewer.GamePads.Utils.RemapRange(r2, 0, 255, TriggerMin, TriggerMax);
+				LeftTrigger = (ushort)Utils.RemapRange(l2, 0, 255, TriggerMin, TriggerMax);
+				RightTrigger = (ushort)Utils.RemapRange(r2, 0, 255, TriggerMin, TriggerMax);
 			}
 		}
 	}

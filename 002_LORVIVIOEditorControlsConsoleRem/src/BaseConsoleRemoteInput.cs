@@ -71,10 +71,10 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
             {
                 // The local socket binds to the same port number it sends to, so this port must be
                 // free on the chosen local address.
-                IPEndPoint remoteEndPoint = new IPEndPoint(localIpAddress, _consolePort);
-                _udpClient = new UdpClient(remoteEndPoint);
+                IPEndPoint localEndPoint = new IPEndPoint(localIpAddress, _consolePort);
+                _udpClient = new UdpClient(localEndPoint);
                 _udpClient.EnableBroadcast = true;
-                _log.MessageCtx("RemoteInput", "Created a UDP client: " + remoteEndPoint);
+                _log.MessageCtx("RemoteInput", "Created a UDP client: " + localEndPoint);
 
                 // IPAddress.Parse throws on a malformed address, and that is caught below like a
                 // socket failure.

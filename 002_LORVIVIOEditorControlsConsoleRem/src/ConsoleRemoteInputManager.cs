@@ -370,8 +370,8 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
             {
                 uint flags = (uint)(isKeyDown ? KeyboardEvent.KeyDown : KeyboardEvent.KeyUp);
                 int virtualKey = KeyInterop.VirtualKeyFromKey(key);
-                int specialKey = KeyboardLayout.GetCharFromVirtualKey(virtualKey);
-                (_consoleRemoteInput as ConsoleRemoteInput)?.SendKeyboardEvent(flags, virtualKey, specialKey);
+                int character = KeyboardLayout.GetCharFromVirtualKey(virtualKey);
+                (_consoleRemoteInput as ConsoleRemoteInput)?.SendKeyboardEvent(flags, virtualKey, character);
             }
         }
 

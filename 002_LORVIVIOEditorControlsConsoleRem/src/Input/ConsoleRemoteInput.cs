@@ -422,7 +422,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
                 }
 
                 System.Net.IPEndPoint remoteEndPoint = _updReceiveTask.Result.RemoteEndPoint;
-                byte[] tmpArray = _updReceiveTask.Result.Buffer;
+                byte[] buffer = _updReceiveTask.Result.Buffer;
                 // The task is cleared before the checks so that the next call issues a fresh
                 // receive, even when this datagram is rejected.
                 _updReceiveTask = null;
@@ -434,14 +434,14 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
 
                 // Oversized or empty data resets the receiving state, so the next datagram is read
                 // as a header.
-                if (tmpArray == null || tmpArray.Length == 0 || tmpArray.Length > maxSize)
+                if (buffer == null || buffer.Length == 0 || buffer.Length > maxSize)
                 {
                     ResetReceivingData();
                     return null;
                 }
 
-                _log.MessageCtx("RemoteInput", string.Format("Received {0} from: {1}", tmpArray.Length, remoteEndPoint?.ToString()));
-                return RemoteViewerUtils.ObjectFromByteArray<T>(tmpArray);
+                _log.MessageCtx("RemoteInput", string.Format("Received {0} from: {1}", buffer.Length, remoteEndPoint?.ToString()));
+                return RemoteViewerUtils.ObjectFromByteArray<T>(buffer);
             }
             catch (Exception ex)
             {

@@ -42,7 +42,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
         /// A receive that is still pending is kept across Update calls, so a datagram that arrives
         /// later is still picked up.
         /// </summary>
-        private Task<UdpReceiveResult> _updReceiveTask;
+        private Task<UdpReceiveResult> _udpReceiveTask;
         /// <summary>
         /// Zero means a header is expected next; any other value is the type of the payload still
         /// awaited.
@@ -273,7 +273,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
 
                 foreach (KeyboardLayout keyboardLayout in _keyboardLayouts)
                 {
-                    SendKeyboardDataToConosle(keyboardLayout);
+                    SendKeyboardDataToConsole(keyboardLayout);
                 }
                 _keyboardLayouts.Clear();
             }
@@ -285,7 +285,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
         {
             base.Disconnect();
             // Drops any pending receive so that a later connection starts a new one.
-            _updReceiveTask = null;
+            _udpReceiveTask = null;
         }
         #endregion
 
@@ -360,7 +360,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
                     // a header.
                     ResetReceivingData();
                 }
-            } while (_updReceiveTask == null);
+            } while (_udpReceiveTask == null);
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
             SendData(remoteMouseData);
         }
 
-        private void SendKeyboardDataToConosle(KeyboardLayout keyboardLayout)
+        private void SendKeyboardDataToConsole(KeyboardLayout keyboardLayout)
         {
             byte[] remoteKeyboardData = RemoteViewerUtils.ObjectToByteArray(keyboardLayout);
             Structures.RemoteInput.HeaderLayout headerLayout = Structures.RemoteInput.HeaderLayout.GetHeader(InputType.Keyboard, remoteKeyboardData.Length);
@@ -401,31 +401,31 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
         {
             try
             {
-                if (_updReceiveTask == null)
+                if (_udpReceiveTask == null)
                 {
-                    _updReceiveTask = _udpClient.ReceiveAsync();
+                    _udpReceiveTask = _udpClient.ReceiveAsync();
                 }
 
                 // A faulted or cancelled task is dropped so that the next call starts a new
                 // receive.
-                if (_updReceiveTask.IsFaulted || _updReceiveTask.IsCanceled)
+                if (_udpReceiveTask.IsFaulted || _udpReceiveTask.IsCanceled)
                 {
-                    _updReceiveTask = null;
+                    _udpReceiveTask = null;
                     return null;
                 }
 
-                _updReceiveTask.Wait(MAX_RECEIVE_WAIT_TIME_MS);
+                _udpReceiveTask.Wait(MAX_RECEIVE_WAIT_TIME_MS);
 
-                if (!_updReceiveTask.IsCompleted)
+                if (!_udpReceiveTask.IsCompleted)
                 {
                     return null;
                 }
 
-                System.Net.IPEndPoint remoteEndPoint = _updReceiveTask.Result.RemoteEndPoint;
-                byte[] buffer = _updReceiveTask.Result.Buffer;
+                System.Net.IPEndPoint remoteEndPoint = _udpReceiveTask.Result.RemoteEndPoint;
+                byte[] buffer = _udpReceiveTask.Result.Buffer;
                 // The task is cleared before the checks so that the next call issues a fresh
                 // receive, even when this datagram is rejected.
-                _updReceiveTask = null;
+                _udpReceiveTask = null;
 
                 if (!_connectedEndPoint.Equals(remoteEndPoint))
                 {

@@ -163,8 +163,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
         {
             try
             {
-                byte[] buf = RemoteViewerUtils.ObjectToByteArray(data);
-                return SendData(buf);
+                return SendData(RemoteViewerUtils.ObjectToByteArray(data));
             }
             catch (Exception e)
             {

@@ -75,7 +75,7 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput
 	public class PadLayout : PadLayoutBase
 	{
 		/// <summary> Version - UPDATING THIS REQUIRES UPDATING THE EXPECTED OUTPUT VERSION ON REMOTE APP SIDE IN REMOTE_APP.RAGEBUILDER WITH AN UPDATED REMOTE_APP! </summary>
-		public new static ushort VERSION = 1; // update our version value
+		public static ushort VERSION = 1; // update our version value
 	}
 	
 	/// <summary>
@@ -97,6 +97,6 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput
 		public TriggerEffectV1 TriggerEffects;
 
 		/// <summary> Version - UPDATING THIS REQUIRES UPDATING THE EXPECTED OUTPUT VERSION ON REMOTE APP SIDE IN REMOTE_APP.RAGEBUILDER WITH AN UPDATED REMOTE_APP! </summary>
-		public new static ushort VERSION = 2; // update our version value
+		public static ushort VERSION = 2; // update our version value
 	}
 }

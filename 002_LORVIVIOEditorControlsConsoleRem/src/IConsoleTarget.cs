@@ -8,14 +8,12 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer
     /// Interface for IConsoleTarget.
     /// 
     /// Used to provide access to underlying console target functions.
+    /// Read-only view of a console target used by the viewer.
     /// </summary>
     public interface IConsoleTarget
     {
         #region Properties
 
-        /// <summary>
-        /// Read-only view of a console target used by the viewer.
-        /// </summary>
         string AliasName { get; }
         IPAddress IpAddress { get; }
         IPAddress DevIpAddress { get; }

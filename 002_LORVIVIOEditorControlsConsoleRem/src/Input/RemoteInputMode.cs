@@ -1,13 +1,10 @@
 namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Input
 {
     /// <summary>
-    /// Remote Input Mode.
+    /// Selects which remote input protocol is used.
     /// </summary>
     public enum RemoteInputMode
     {
-        /// <summary>
-        /// Selects which remote input protocol is used.
-        /// </summary>
         Custom,
         LORVIVIO_RemoteXInput,
         LORVIVIO_RemoteInput,

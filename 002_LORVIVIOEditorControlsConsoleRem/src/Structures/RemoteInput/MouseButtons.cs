@@ -2,13 +2,11 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteInput
 {
     /// <summary>
     /// Mouse keys that define our Input for Client/Server communication.
+    /// Bit flags that can be combined; they are sent in a ushort button field.
     /// </summary>
     /// <remarks>Many-Key-Support</remarks>
     public enum MouseButtons
     {
-        /// <summary>
-        /// Bit flags that can be combined; they are sent in a ushort button field.
-        /// </summary>
         None = 0x0,
         Left = 0x1,
         Right = 0x2,

@@ -5,13 +5,11 @@ namespace LORVIVIO.Editor.Controls.ConsoleRemoteViewer.Structures.RemoteOutput
 	//given its size and the way it is being copied currently, this structure should have pack of 8 (is 'the largest' natural datatype used in there)
 	/// <summary>
 	/// Struct representing the layout of the header of the data sent to the console/Remote Application to activate LocalInputReceivedEvents.
+	/// Explicit offsets pin each field in the 8-byte header, independent of alignment.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 8)]
 	public class HeaderLayoutBase
 	{
-		/// <summary>
-		/// Explicit offsets pin each field in the 8-byte header, independent of alignment.
-		/// </summary>
 		[FieldOffset(0)]
 		public ushort Version;
 		[FieldOffset(2)]
